@@ -1,0 +1,9 @@
+namespace belmerel.Constants;
+
+/// <summary>
+/// Optional extra data carried with a record; Email may be null.
+/// </summary>
+public record AdditionalData
+{
+    public string? Email { get; init; }
+}

@@ -1,0 +1,49 @@
+using belmerel.Models;
+using belmerel.Models.BBS;
+using belmerel.Models.Views;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+
+namespace belmerel.Controllers.BBS.Board;
+
+[Authorize]
+[Route("BBS/Board")]
+public class GroupController : Controller {
+
+    [HttpGet("Group")]
+    public IActionResult Index() {
+        var boards = Program.database.Boards
+            .OrderBy(group => group.Order)
+            .ToList();
+
+        var groups = Program.database.BoardGroups
+            .OrderBy(group => group.Order)
+            .ToList();
+
+        return View(new BoardIndexViewModel { 
+            Boards = boards, 
+            Groups = groups
+        });
+    }
+
+    [HttpPost("Group")]
+    public async Task<IActionResult> Save([FromForm]List<BoardGroup> request) {
+        Program.database.BoardGroups.ExecuteDelete();
+
+        foreach (var group in request) {
+            Program.database.BoardGroups.Add(new BoardGroup { 
+                Name = group.Name,
+                Order = group.Order,
+                NeedPermission = group.NeedPermission
+            });
+        }
+
+        Program.database.SaveChanges();
+
+        return new JsonResult(new { 
+            success = true
+        });
+    }
+}

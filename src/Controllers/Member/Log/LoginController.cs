@@ -1,0 +1,76 @@
+using belmerel.Models;
+using belmerel.Models.Database;
+using belmerel.Models.Views;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Authorization;
+using DeviceDetectorNET;
+
+namespace belmerel.Controllers.Member.Log;
+
+[Authorize]
+[Route("Member/Log")]
+public partial class LoginController : Controller {
+
+    [HttpGet("Login")]
+    public async Task<IActionResult> Index([FromQuery] int page = 1, int perPage = 10, byte? search = null, string? keyword = null, string? startAt = null, string? endAt = null) {
+        
+
+        ViewBag.CurrentPage = page;
+        ViewBag.PerPage = perPage;
+        ViewBag.Search = search;
+        ViewBag.Keyword = keyword;
+        ViewBag.StartAt = startAt;
+        ViewBag.EndAt = endAt;
+        
+        return View();
+    }
+    
+    [HttpGet("Login/{id}")]
+    public async Task<IActionResult> View([FromRoute]int id) {
+        var log = Program.database.MemberLogins
+            .Where(log => log.Id == id)
+            .FirstOrDefault();
+
+        if (log == null) return NotFound();
+
+        var user = await userManager.FindByIdAsync(log.UserId);
+        if (user == null) return NotFound();
+
+        var ip = Networks.GetRealIpAddress(HttpContext);
+
+        var result = Networks.GetClientInfo(log.UserAgent, ip);
+
+        ViewBag.Result = result;
+        ViewBag.Log = log;
+        ViewBag.User = user;
+
+        return View();
+    }
+    
+    [HttpGet("Login/{id}/Delete")]
+    public async Task<IActionResult> Delete(int id) {
+        var log = Program.database.MemberLogins
+            .FirstOrDefault(log => log.Id == id);
+        if (log == null) return NotFound();
+
+        Program.database.MemberLogins.Remove(log);
+        Program.database.SaveChanges();
+
+        return new JsonResult(new {
+            success = true
+        });
+    }
+
+    [HttpPost("Login/Delete")]
+    public async Task<IActionResult> Delete([FromForm] int[] ids) {
+        var logs = Program.database.MemberLogins.Where(log => ids.Contains(log.Id)).ToList();
+        Program.database.MemberLogins.RemoveRange(logs);
+        Program.database.SaveChanges();
+
+        return new JsonResult(new {
+            success = true
+        });
+    }
+}

@@ -1,0 +1,54 @@
+using belmerel.Models;
+using belmerel.Models.Database;
+using belmerel.Models.Views;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Authorization;
+using DeviceDetectorNET;
+
+namespace belmerel.Controllers.Member.Log;
+
+[Authorize]
+[Route("Member/Log")]
+public class NameController : Controller {
+
+    [HttpGet("Name")]
+    public async Task<IActionResult> Index([FromQuery] int page = 1, int perPage = 10, byte? search = null, string? keyword = null, string? startAt = null, string? endAt = null) {
+        
+
+        ViewBag.CurrentPage = page;
+        ViewBag.PerPage = perPage;
+        ViewBag.Search = search;
+        ViewBag.Keyword = keyword;
+        ViewBag.StartAt = startAt;
+        ViewBag.EndAt = endAt;
+        
+        return View();
+    }
+
+    [HttpGet("Name/{id}/Delete")]
+    public async Task<IActionResult> Delete(int id) {
+        var name = Program.database.MemberNames
+            .FirstOrDefault(name => name.Id == id);
+        if (name == null) return NotFound();
+
+        Program.database.MemberNames.Remove(name);
+        Program.database.SaveChanges();
+
+        return new JsonResult(new {
+            success = true
+        });
+    }
+
+    [HttpPost("Name/Delete")]
+    public async Task<IActionResult> Delete([FromForm] int[] ids) {
+        var logs = Program.database.MemberNames.Where(log => ids.Contains(log.Id)).ToList();
+        Program.database.MemberNames.RemoveRange(logs);
+        Program.database.SaveChanges();
+
+        return new JsonResult(new {
+            success = true
+        });
+    }
+}

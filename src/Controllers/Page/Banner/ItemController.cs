@@ -1,0 +1,214 @@
+#pragma warning disable CS1998
+using System.Diagnostics;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.Extensions.Configuration;
+
+namespace belmerel.Controllers.Page.Banner;
+
+/// <summary>
+/// Every action requires an authenticated user; the route prefix makes item URLs live under
+/// Page/Banner.
+/// </summary>
+[Authorize]
+[Route("Page/Banner")]
+public class ItemController : Controller
+{
+    [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
+    public IActionResult Error()
+    {
+        return View(new Models.ErrorModel
+        {
+            RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier
+        });
+    }
+
+    public override void OnActionExecuting(ActionExecutingContext context)
+    {
+       
+    }
+
+    [HttpGet("Item/{positionID?}")]
+    public IActionResult Index(int? positionID, [FromQuery] int page = 1)
+    {
+        return View();
+    }
+
+    //작성screen
+    [HttpGet("Item/Write")]
+    public IActionResult Write()
+    {
+        return View();
+    }
+
+    //작성
+    [HttpPost("Item/Create")]
+    public async Task<IActionResult> Create(Models.Page.Banner.BannerItem request, IFormFile Image)
+    {
+        if (!ModelState.IsValid)
+        {
+            return BadRequest(ModelState);
+        }
+
+        //Image
+        if (Image != null)
+        {
+            var result = new Core.Abstractions.Services.Storages.Result();
+            var fileSettingSection = Program.Configuration.GetSection("Components:StorageServices:FileSettings");
+            var fileSettings = fileSettingSection.Get<Core.Implements.Services.Storages.FileSettings>();
+
+            // First throws if no FolderMatched entry has the banner sub path, so that
+            // configuration entry must exist or the upload fails with an exception.
+            var folderMatched = fileSettings.FolderMatched.First(x => x.Value.SubPath == Constants.WebRoute.BANNER);
+            // Files go under wwwroot so they are served as static content; the crop box (Left,
+            // Top, Width, Height) comes from the matched folder settings.
+            var folder = (Path: Path.Combine("wwwroot", fileSettings.FileUploadRootSubPath, "BannerItem"), 
+                                                    Left: folderMatched.Value.Left, 
+                                                    Top: folderMatched.Value.Top, 
+                                                    Width: folderMatched.Value.Width, 
+                                                    Height: folderMatched.Value.Height);
+
+            // Uploaded images are always converted to WebP, whatever format was sent.
+            var convertType =
+                (Constants.Program.IMAGE_WEBP_TYPE
+                         , Constants.Program.IMAGE_WEBP_ENCODING);
+
+            // The upload runs inside the storage service's Do scope, and the request stream is
+            // disposed when the lambda ends, before the response is written.
+            result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+                        await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
+                        {
+                            await using Stream fs = Image.OpenReadStream();
+                            await service.FileUpload(fs, folder, convertType);
+                        }));
+        }
+        {
+            // A banner message is published on the Redis broadcast channel so other servers
+            // refresh their banner data; it is sent even when no image was uploaded.
+            await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+                await Core.Implements.Services.Databases.ConnectionRedisServicesProvider.Instance.CreateService().Do(async redis =>
+                {
+                    // The null-forgiving operator assumes the Redis service always has Broadcast
+                    // set; if it is null this line throws.
+                    await redis.Broadcast!.PublishAsync(Core.StaticHelperSet.CreateQueueMessage(Constants.RedisMQ.MessageQueueID.Banner));
+                }));
+
+            return Ok(new
+            {
+                code = 200,
+                message = ""
+            });
+        }
+    }
+
+    //수정 screen
+    [HttpGet("Item/{id}/Edit")]
+    public async Task<IActionResult> Edit(int id)
+    {
+        await Task.CompletedTask;
+
+        return View();
+    }
+
+    //수정
+    [HttpPost("Item/Update")]
+    public async Task<IActionResult> Update(Models.Page.Banner.BannerItem request, IFormFile Image, [FromForm] bool IsImageRemove = false)
+    {
+        if (!ModelState.IsValid)
+        {
+            return BadRequest(ModelState);
+        }
+
+        var fileSettingSection = Program.Configuration.GetSection("Components:StorageServices:FileSettings");
+        var fileSettings = fileSettingSection.Get<Core.Implements.Services.Storages.FileSettings>();
+
+        var folderMatched = fileSettings.FolderMatched.First(x => x.Value.SubPath == Constants.WebRoute.BANNER);
+        // The folder is built before the image check because both the upload and the removal below
+        // use it.
+        var folder = (Path: Path.Combine("wwwroot", fileSettings.FileUploadRootSubPath, "BannerItem"), 
+                        Left: folderMatched.Value.Left, 
+                        Top: folderMatched.Value.Top, 
+                        Width: folderMatched.Value.Width, 
+                        Height: folderMatched.Value.Height);
+
+        //Image
+        if (Image != null)
+        {
+            var result = new Core.Abstractions.Services.Storages.Result();
+
+            var convertType =
+                (Constants.Program.IMAGE_WEBP_TYPE
+                         , Constants.Program.IMAGE_WEBP_ENCODING);
+
+            result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+                        await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
+                        {
+                            await using Stream fs = Image.OpenReadStream();
+                            await service.FileUpload(fs, folder, convertType);
+                        }));
+        }
+
+        // Removal runs after any upload, so a request with both a new image and the remove flag
+        // acts on the same folder in that order.
+        if (IsImageRemove)
+        {
+            var task = Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+                await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
+                {
+                    await service.FileDelete(folder);
+                }));
+            await task;
+        }
+        {
+            // Every successful update publishes the banner refresh message, with or without an
+            // image change.
+            await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+                 await Core.Implements.Services.Databases.ConnectionRedisServicesProvider.Instance.CreateService().Do(async redis =>
+                 {
+                     await redis.Broadcast!.PublishAsync(Core.StaticHelperSet.CreateQueueMessage(Constants.RedisMQ.MessageQueueID.Banner));
+                 }));
+
+            return Ok(new
+            {
+                code = 200,
+                message = ""
+            });
+        }
+    }
+
+    //삭제
+    [HttpGet("Item/{id}/Delete")]
+    public async Task<IActionResult> Delete(int id)
+    {
+        await Task.CompletedTask;
+
+        return Ok(new
+        {
+            code = 200,
+            message = "",
+        });
+    }
+
+    //일괄삭제
+    [HttpPost("Item/Delete")]
+    public async Task<IActionResult> Delete([FromForm] int[] ids)
+    {
+        await Task.CompletedTask;
+        {
+            // Batch delete also broadcasts the refresh, even for an empty id list.
+            await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+                await Core.Implements.Services.Databases.ConnectionRedisServicesProvider.Instance.CreateService().Do(async redis =>
+                {
+                    await redis.Broadcast!.PublishAsync(Core.StaticHelperSet.CreateQueueMessage(Constants.RedisMQ.MessageQueueID.Banner));
+                }));
+        }
+
+        return Ok(new
+        {
+            code = 200,
+            message = ""
+        });
+    }
+}
