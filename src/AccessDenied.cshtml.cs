@@ -5,6 +5,9 @@ using belmerel.Models.Log;
 using belmerel.Models.Page;
 using belmerel.Models.Page.Banner;
 using belmerel.Models.Page.Faq;
+using belmerel.Models.Contents;
+using belmerel.Models.Interfaces;
+using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -13,7 +16,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 /// is bound by the context base class at construction, so the null! initializers only silence
 /// nullable warnings and are never read as null.
 /// </summary>
-public class DefaultDbContext : DbContext
+public class DefaultDbContext(DbContextOptions<DefaultDbContext> options) : IdentityDbContext<IUser>(options)
 {
     /// <summary>
     /// 서버 설정
@@ -111,6 +114,10 @@ public class DefaultDbContext : DbContext
     /// 댓글 메타
     /// </summary>
     public DbSet<CommentMeta> CommentMeta { get; set; } = null!;
+    /// <summary>
+    /// 포럼 설정
+    /// </summary>
+    public DbSet<Forum> Forum { get; set; } = null!;
 
     /// <summary>
     /// Every entity mapping here comes from EF Core conventions and attributes on the model

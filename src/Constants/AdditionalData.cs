@@ -6,4 +6,11 @@ namespace belmerel.Constants;
 public record AdditionalData
 {
     public string? Email { get; init; }
+
+    public string? this[string key] => key == nameof(Email) ? Email : null;
+
+    public IEnumerator<string> GetEnumerator()
+    {
+        yield return nameof(Email);
+    }
 }

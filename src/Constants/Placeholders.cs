@@ -11,6 +11,16 @@ public class Placeholders : IPlaceholder
     {
         _values = values;
     }
+
+    public Placeholders() : this(new Dictionary<string, string>()) { }
+
+    public IEnumerable<string> Keys => _values.Keys;
+
+    public string this[string key]
+    {
+        get => _values[key];
+        set => _values[key] = value;
+    }
     
     /// <summary>
     /// Each factory builds a fresh dictionary, so instances never share state.

@@ -110,6 +110,19 @@ namespace belmerel.Models
 
 	public class MetaForm
 	{
+		public MetaForm() { }
+
+		/// <summary>The stored row, as the meta table's columns name it.</summary>
+		public MetaForm(Dictionary<string, string?> row)
+		{
+			Title = row.GetValueOrDefault("Title");
+			MetaDescription = row.GetValueOrDefault("Description");
+		}
+
+		[Display(Name = "Meta Title")]
+		[BindProperty(Name = "meta_title")]
+		public string? Title { get; set; }
+
 		[Display(Name = "Meta Keywords")]
 		[BindProperty(Name = "meta_keywords")]
 		public string? MetaKeyword { get; set; }
@@ -148,6 +161,14 @@ namespace belmerel.Models
 
     public class CompanyForm
     {
+        [Display(Name = "회사 소개")]
+        [BindProperty(Name = "company_intro")]
+        public string? Intro { get; set; }
+
+        [Display(Name = "회사 설명")]
+        [BindProperty(Name = "company_description")]
+        public string? Description { get; set; }
+
 		[Display(Name = "상호 명")]
 		[BindProperty(Name = "company_name")]
 		public string? CompanyName { get; set; }
@@ -218,6 +239,25 @@ namespace belmerel.Models
 
     public class RegisterForm
     {
+        public RegisterForm() { }
+
+        /// <summary>The stored row, as the register table's columns name it.</summary>
+        public RegisterForm(Dictionary<string, string?> row)
+        {
+            Title = row.GetValueOrDefault("Title");
+            Description = row.GetValueOrDefault("Description");
+            Keyword = row.GetValueOrDefault("Keyword");
+        }
+
+        [Display(Name = "가입 안내 제목")]
+        [BindProperty(Name = "title")]
+        public string? Title { get; set; }
+        [Display(Name = "가입 안내 내용")]
+        [BindProperty(Name = "description")]
+        public string? Description { get; set; }
+        [Display(Name = "가입 키워드")]
+        [BindProperty(Name = "keyword")]
+        public string? Keyword { get; set; }
         /// <summary>
         /// Unlike IsMaintenance, these flags have no validation, so any character is accepted.
         /// </summary>

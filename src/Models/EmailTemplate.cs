@@ -9,6 +9,16 @@ namespace belmerel.Models
     /// </summary>
     public class EmailTemplate
     {
+        /// <summary>The mail template that the admin page stores.</summary>
+        [Display(Name = "제목"), BindProperty(Name = "subject")]
+        public string? Subject { get; set; }
+
+        [Display(Name = "내용"), BindProperty(Name = "message")]
+        public string? Message { get; set; }
+
+        /// <summary>The subject and content of a templated mail.</summary>
+        public static Constants.TemplateKey? GetByKey(Constants.TemplateKey key) => key;
+
         [Display(Name = "회원가입 시 - 제목"), BindProperty(Name = "register_email_form_title")]
         public string RegisterEmailFormTitle { get; set; }
 

@@ -25,14 +25,14 @@ namespace belmerel.Repository
             
             var emailNumber = new EmailVerifyNumber
             {
-                IsConsumed = false,
-                Expires = DateTime.Now.AddMinutes(double.Parse(new SetupService().GetConfig("jwt:idpwdExpiration")
+                IsVerified = false,
+                Expiration = DateTime.Now.AddMinutes(double.Parse(new SetupService().GetConfig("jwt:idpwdExpiration")
                             ?? throw new BaseException(nameof(Services), nameof(GenerateCodeAsync),
                                     "Identification & Password Expire time doesn't exist.", 500))),
-                CreateDate = DateTime.Now,
+                CreatedAt = DateTime.Now,
                 Email = email,
                 Code = code,
-                VerificationType = (int)type
+                Type = type
             };
             
             context.EmailVerifyNumber.Add(emailNumber);
@@ -47,12 +47,12 @@ namespace belmerel.Repository
 
             var emailNumber = await context.EmailVerifyNumber.FirstOrDefaultAsync(t => t.Email == email &&
                                                                                     t.Code == code &&
-                                                                                    t.IsConsumed == false &&
-                                                                                    t.Expires > DateTime.Now &&
-                                                                                    t.VerificationType == (int)type);
+                                                                                    t.IsVerified == false &&
+                                                                                    t.Expiration > DateTime.Now &&
+                                                                                    t.Type == type);
             if (emailNumber == null) return false;
 
-            emailNumber.IsConsumed = true;
+            emailNumber.IsVerified = true;
             await context.SaveChangesAsync();
 
             return true;
@@ -62,8 +62,8 @@ namespace belmerel.Repository
         {
             using var context = ContextFactory.Create;
             
-            var expiredNumbers = await context.EmailVerifyNumber.Where(t => t.IsConsumed ||
-                                                                                        t.Expires < DateTime.Now)
+            var expiredNumbers = await context.EmailVerifyNumber.Where(t => t.IsVerified ||
+                                                                                        t.Expiration < DateTime.Now)
                                                              .ToArrayAsync();
             
             context.EmailVerifyNumber.RemoveRange(expiredNumbers);

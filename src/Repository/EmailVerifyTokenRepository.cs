@@ -31,19 +31,19 @@ namespace belmerel.Repository
             
             var emailToken = new EmailVerifyToken
             {
-                IsConsumed = false,
-                Expires = DateTime.Now.AddMinutes(double.Parse(new SetupService().GetConfig("jwt:idpwdExpiration")
+                IsVerified = false,
+                Expiration = DateTime.Now.AddMinutes(double.Parse(new SetupService().GetConfig("jwt:idpwdExpiration")
                             ?? throw new BaseException(nameof(Services), nameof(GenerateTokenAsync),
                                     "Identification & Password Expire time doesn't exist.", 500))),
-                CreateDate = DateTime.Now,
+                CreatedAt = DateTime.Now,
                 Email = email,
                 Token = token,
                 Code = code,
-                AdditionalData = additional?.ToJsonAnonymous(),
-                VerificationType = (int)type
+                Additional = additional?.ToJsonAnonymous(),
+                Type = type
             };
             
-            context.EmailVerifyTokens.Add(emailToken);
+            context.EmailVerifyToken.Add(emailToken);
             await context.SaveChangesAsync();
             
             return token;
@@ -57,7 +57,7 @@ namespace belmerel.Repository
 
             if (emailToken != null)
             {
-                emailToken.IsConsumed = true;
+                emailToken.IsVerified = true;
                 await context.SaveChangesAsync();
 
                 return emailToken;
@@ -79,11 +79,11 @@ namespace belmerel.Repository
         {
             using var context = ContextFactory.Create;
             
-            var expiredTokens = await context.EmailVerifyTokens.Where(t => t.IsConsumed ||
-                                                                                        t.Expires < DateTime.Now)
+            var expiredTokens = await context.EmailVerifyToken.Where(t => t.IsVerified ||
+                                                                                        t.Expiration < DateTime.Now)
                                                              .ToArrayAsync();
             
-            context.EmailVerifyTokens.RemoveRange(expiredTokens);
+            context.EmailVerifyToken.RemoveRange(expiredTokens);
             await context.SaveChangesAsync();
         }
     }

@@ -11,29 +11,29 @@ namespace belmerel.Repository
         {
             using var context = ContextFactory.Create;
             
-            return await context.Members.AnyAsync(m => m.ID == id);
+            return await context.Member.AnyAsync(m => m.ID == id);
         }
         
         public async Task<bool> IsExistEmail(string email)
         {
             using var context = ContextFactory.Create;
             
-            return await context.Members.AnyAsync(m => m.Email == email);
+            return await context.Member.AnyAsync(m => m.Email == email);
         }
         
         public async Task<bool> IsExistNickname(string name)
         {
             using var context = ContextFactory.Create;
             
-            return await context.Members.AnyAsync(m => m.Nickname == name);
+            return await context.Member.AnyAsync(m => m.Name == name);
         }
 
         public async Task<Member?> FindMemberByID(int id)
         {
             using var context = ContextFactory.Create;
-            var member = await context.Members.FirstOrDefaultAsync(m => m.ID == id);
+            var member = await context.Member.FirstOrDefaultAsync(m => m.ID == id);
 
-            if (member is null || !member.Verify)
+            if (member is null || !member.IsEmailVerified)
             {
                 return null;
             }
@@ -45,7 +45,7 @@ namespace belmerel.Repository
         {
             using var context = ContextFactory.Create;
             
-            if (await context.Members.FirstOrDefaultAsync(m => m.Email == email) is not Member member)
+            if (await context.Member.FirstOrDefaultAsync(m => m.Email == email) is not Member member)
             {
                 return null;
             }
@@ -57,8 +57,8 @@ namespace belmerel.Repository
         {
             using var context = ContextFactory.Create;
             
-            if (await context.Members.FirstOrDefaultAsync(m => m.Email == email) is not Member member ||
-                !member.Verify)
+            if (await context.Member.FirstOrDefaultAsync(m => m.Email == email) is not Member member ||
+                !member.IsEmailVerified)
             {
                 return null;
             }

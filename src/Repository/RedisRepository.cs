@@ -40,7 +40,7 @@ namespace belmerel.Repository
             if (jsonValue.IsNullOrEmpty)
                 return default;
 
-            return JsonSerializer.Deserialize<T>(jsonValue!);
+            return JsonSerializer.Deserialize<T>((string)jsonValue!);
         }
 
         public async Task<bool> DeleteAsync(string key)

@@ -4,6 +4,7 @@ using MimeKit;
 using belmerel.Data;
 using belmerel.Models;
 using belmerel.Models.Account;
+using belmerel.Models.Log;
 using belmerel.Repository;
 using belmerel.Constants;
 using belmerel.Fluents;
@@ -25,14 +26,14 @@ namespace belmerel.Services
             Member = member;
         }
     }
-    public class MailService : IMailService
+    public class MailService : IMailService, Microsoft.AspNetCore.Identity.UI.Services.IEmailSender
     {
         public async Task SendTemplatedEmailAsync(string toAddress, TemplateKey templateKey, Placeholders placeholder, Member? member = null)
         {
             //1. Template에서 HTML 콘텐츠 읽기
             var template = EmailTemplate.GetByKey(templateKey)
                 ?? throw new BaseException(nameof(Services), nameof(SendTemplatedEmailAsync), "Email Template does not exist.", 500);
-            var htmlContent = template.HtmlContent;
+            var htmlContent = template.Content;
 
             //4. placeholder가 존재하면 해당 placeholder의 각 key별로 치환.
             foreach (var key in placeholder.Keys)
@@ -63,7 +64,7 @@ namespace belmerel.Services
                                             500);
             }
 
-            emailMessage.To.Add(new MailboxAddress(sendData.Member?.Nickname ?? "", sendData.ToAddress));
+            emailMessage.To.Add(new MailboxAddress(sendData.Member?.Name ?? "", sendData.ToAddress));
             emailMessage.Subject = sendData.Subject;
             emailMessage.Body = new BodyBuilder { HtmlBody = sendData.Message }.ToMessageBody();
 
@@ -90,6 +91,10 @@ namespace belmerel.Services
             await SetEmailLogAsync(sendData);
         }
 
+        /// <summary>Identity's mails go out the same way.</summary>
+        public Task SendEmailAsync(string email, string subject, string htmlMessage) =>
+            SendEmailAsync(new SendData(email, subject, htmlMessage));
+
         public async Task SetEmailLogAsync(SendData sendData)
         {
             string emailMessage = sendData.Message is not null
@@ -101,20 +106,25 @@ namespace belmerel.Services
             var log = new EmailLog
             {
                 ToAddress = sendData.ToAddress!,
+                ToName = string.Empty,
+                FromAddress = new SetupService().GetConfig("smtp:auth:user") ?? string.Empty,
+                FromName = new SetupService().GetConfig("mail:sender:name") ?? string.Empty,
+                Status = MailStatus.Sent,
                 Subject = sendData.Subject!,
                 Message = emailMessage,
-                SendDate = DateTime.Now,
+                CreatedAt = DateTime.Now,
+                ProcessedAt = DateTime.Now,
                 SenderIP = Globals.SenderIP ?? "Unknown"
             };
             if (sendData.Member is not null)
             {
                 log.MemberID = sendData.Member.ID;
-                log.MemberNickname = sendData.Member.Nickname ?? "Unknown";
+                log.ToName = sendData.Member.Name ?? "Unknown";
             }
 
             using var context = ContextFactory.Create;
             
-            context.EmailLogs.Add(log);
+            context.EmailLog.Add(log);
             await context.SaveChangesAsync();
         }
         
@@ -144,7 +154,7 @@ namespace belmerel.Services
                                     "Identification & Password Expire time doesn't exist.", 500)).ToString() + "m";
             
             await this.SendTemplatedEmailAsync(member.Email, TemplateKey.RegisterWelcome, new Placeholders().Add("[link]", emailLink)
-                                                                                                             .Add("[nickname]", member.Nickname).
+                                                                                                             .Add("[nickname]", member.Name).
                                                                                                              Add("[expire]", expire));
         }
         
@@ -165,20 +175,20 @@ namespace belmerel.Services
                                     "Identification & Password Expire time doesn't exist.", 500)).ToString() + "m";
             
             await this.SendTemplatedEmailAsync(member.Email, TemplateKey.ForgotPassword, new Placeholders().Add("[link]", emailLink)
-                                                                                                              .Add("[nickname]", member.Nickname).
+                                                                                                              .Add("[nickname]", member.Name).
                                                                                                               Add("[expire]", expire));
         }
         
         public async Task SendChangedPasswordEmailAsync(Member member)
         {
-            await this.SendTemplatedEmailAsync(member.Email, TemplateKey.ChangedPassword, new Placeholders().Add("[nickname]", member.Nickname));
+            await this.SendTemplatedEmailAsync(member.Email, TemplateKey.ChangedPassword, new Placeholders().Add("[nickname]", member.Name));
         }
 
         public async Task SendWithdrawEmailAsync(Member member)
         {
-            await this.SendTemplatedEmailAsync(member.Email, TemplateKey.WithdrawMemberWarning, new Placeholders().Add("[nickname]", member.Nickname)
+            await this.SendTemplatedEmailAsync(member.Email, TemplateKey.WithdrawMemberWarning, new Placeholders().Add("[nickname]", member.Name)
                                                                                                                     .Add("[withdraw_date]", member
-                                                                                                                                           .WithdrawDate?
+                                                                                                                                           .DeletedAt?
                                                                                                                                            .ToString())
                                                                                                                     .Add("[grade_deadline]",
                                                                                                                          member.GradeDeadline
@@ -188,7 +198,7 @@ namespace belmerel.Services
         public async Task SendEmailVerifyAsync(string email, Member member, AdditionalData? additional = null)
         {
             string emailLink = HyperLinkFactory.Create(HyperLinkType.Verification, Email: email, AdditionalData: additional);
-            string name = member.Nickname;
+            string name = member.Name;
             string expire = int.Parse(new SetupService().GetConfig("jwt:idpwdExpiration")
                                       ?? throw new BaseException(nameof(Services), nameof(SendEmailVerifyAsync),
                                           "Identification & Password Expire time doesn't exist.", 500)).ToString() + "m";
@@ -200,7 +210,7 @@ namespace belmerel.Services
 
         public async Task SendChangedEmailAsync(Member member)
         {
-            await this.SendTemplatedEmailAsync(member.Email, TemplateKey.ChangedEmailNotification, new Placeholders().Add("[nickname]", member.Nickname));
+            await this.SendTemplatedEmailAsync(member.Email, TemplateKey.ChangedEmailNotification, new Placeholders().Add("[nickname]", member.Name));
         }
     }
 }

@@ -19,7 +19,7 @@ public partial class AccountController : ControllerBase {
     {
 
         return Ok(ResultDto.Success(new { 
-            is_email_valid = Program.database.Members.Any(m => m.Email == email)
+            is_email_valid = Program.database.Users.Any(m => m.Email == email)
         }));
     }
 
@@ -60,7 +60,7 @@ public partial class AccountController : ControllerBase {
         if (!verify)
             return BadRequest(ResultDto.Fail("보유중인 비밀번호가 맞지 않습니다."));
 
-        if (Program.database.Members.Any(m => m.Email == request.email)) 
+        if (Program.database.Users.Any(m => m.Email == request.email)) 
             return BadRequest(ResultDto.Fail("다른 사용자가 사용중인 이메일입니다."));
 
         actor.Email = request.email;
@@ -117,14 +117,14 @@ public partial class AccountController : ControllerBase {
         if (user == null) 
             return BadRequest(ResultDto.Fail("사용자를 찾을 수 없습니다."));
 
-        var query = Program.database.MemberLogins.Where(login => login.UserId == user.Id).AsQueryable();
+        var query = Program.database.LoginLog.Where(login => login.MemberID.ToString() == user.Id).AsQueryable();
 
         switch (type) {
             case "today": 
-                query = query.Where(login => login.LoginAt.Date == DateTime.Now.Date); 
+                query = query.Where(login => login.CreatedAt.Date == DateTime.Now.Date); 
                 break;
             case "yesterday":
-                query = query.Where(login => login.LoginAt.Date == DateTime.Now.Date.AddDays(-1));
+                query = query.Where(login => login.CreatedAt.Date == DateTime.Now.Date.AddDays(-1));
                 break;
             case "current-week":
                 DayOfWeek firstDayOfWeek = DayOfWeek.Monday;
@@ -132,7 +132,7 @@ public partial class AccountController : ControllerBase {
                 DateTime currentWeekStart = DateTime.Now.Date.AddDays((firstDayOfWeek - DateTime.Now.DayOfWeek - 7) % 7);
                 DateTime currentWeekEnd = currentWeekStart.AddDays(7);
 
-                query = query.Where(login => login.LoginAt.Date >= currentWeekStart && login.LoginAt.Date < currentWeekEnd);
+                query = query.Where(login => login.CreatedAt.Date >= currentWeekStart && login.CreatedAt.Date < currentWeekEnd);
                 break;
             case "last-week":
                 DayOfWeek firstDayOfLastWeek = DayOfWeek.Monday;
@@ -140,26 +140,26 @@ public partial class AccountController : ControllerBase {
                 DateTime lastWeekStart = DateTime.Now.Date.AddDays((firstDayOfLastWeek - DateTime.Now.DayOfWeek - 7) % 7 - 7);
                 DateTime lastWeekEnd = lastWeekStart.AddDays(7);
 
-                query = query.Where(login => login.LoginAt.Date >= lastWeekStart && login.LoginAt.Date < lastWeekEnd);
+                query = query.Where(login => login.CreatedAt.Date >= lastWeekStart && login.CreatedAt.Date < lastWeekEnd);
                 break;
             case "current-month":
                 DateTime currentDate = DateTime.Now;
                 DateTime currentMonthStart = new DateTime(currentDate.Year, currentDate.Month, 1);
                 DateTime currentMonthEnd = currentMonthStart.AddMonths(1);
                 
-                query = query.Where(login => login.LoginAt.Date >= currentMonthStart && login.LoginAt.Date < currentMonthEnd);
+                query = query.Where(login => login.CreatedAt.Date >= currentMonthStart && login.CreatedAt.Date < currentMonthEnd);
                 break;
             case "last-month":
                 DateTime lastMonthDate = DateTime.Now;
                 DateTime lastMonthStart = new DateTime(lastMonthDate.Year, lastMonthDate.Month, 1).AddMonths(-1);
                 DateTime lastMonthEnd = lastMonthStart.AddMonths(1);
 
-                query = query.Where(login => login.LoginAt.Date >= lastMonthStart && login.LoginAt.Date < lastMonthEnd);
+                query = query.Where(login => login.CreatedAt.Date >= lastMonthStart && login.CreatedAt.Date < lastMonthEnd);
                 break;
         }
 
-        var logs = await PaginatedList<MemberLogin>.CreateAsync(
-            query.OrderByDescending(login => login.Id), page, 10);
+        var logs = await PaginatedList<Models.Log.LoginLog>.CreateAsync(
+            query.OrderByDescending(login => login.ID), page, 10);
 
         return Ok(ResultDto.Success(logs));
     }

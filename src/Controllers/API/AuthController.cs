@@ -1,7 +1,5 @@
-using belmerel.Areas.Identity.Responses;
 using belmerel.DTOs.Request;
 using belmerel.DTOs.Response;
-using belmerel.Models.Requests;
 using belmerel.Services.IServices;
 using Microsoft.AspNetCore.Mvc;
 

@@ -22,7 +22,7 @@ public partial class AttachController : Controller {
         var claims = await userManager.GetClaimsAsync(user);
 
         return View(new AttachViewModel { 
-            UserId = userID,
+            UserID = userID,
             Permissions = claims
                 .Where(claim => claim.Type == DatabaseHelper.USER_PERMISSION_CLAIM)
                 .Select(claim => claim.Value)
@@ -32,10 +32,10 @@ public partial class AttachController : Controller {
 
     [HttpPost]
     public async Task<IActionResult> Save(AttachViewModel request) {
-        if (request.UserId == null)
+        if (request.UserID == null)
             return BadRequest(Response.Error("UserId를 정확하게 입력해주세요."));
 
-        var user = await userManager.FindByIdAsync(request.UserId);
+        var user = await userManager.FindByIdAsync(request.UserID);
         if (user == null) 
             return NotFound(Response.Error("변경 요청한 사용자를 찾을 수 없습니다."));
 
@@ -49,7 +49,7 @@ public partial class AttachController : Controller {
             return BadRequest(Response.Error("권한을 비우고 부여제하려 했으나 실패 하였습니다."));
 
         foreach(var permission in request.Permissions) {
-            var result = await userManager.AddClaimAsync(user, new System.Security.Claims.Claim(DatabaseHelper.USER_PERMISSION_CLAIM, permission));
+            var result = await userManager.AddClaimAsync(user, new global::System.Security.Claims.Claim(DatabaseHelper.USER_PERMISSION_CLAIM, permission));
         }
 
         return Ok(Response.Success("권한 부여가 성공하였습니다! 해당 사용자는 재로그인 되어야 처리되고 반영됩니다."));

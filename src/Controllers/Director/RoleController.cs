@@ -45,8 +45,8 @@ public partial class RoleController : Controller {
 
         var claims = await roleManager.GetClaimsAsync(role);
 
-        return View(new RoleViewModel { 
-            RoleId = roleID,
+        return View(new PermissionsFormViewModel { 
+            RoleID = roleID,
             Permissions = claims
                 .Where(claim => claim.Type == DatabaseHelper.USER_PERMISSION_CLAIM)
                 .Select(claim => claim.Value)
@@ -56,10 +56,10 @@ public partial class RoleController : Controller {
 
     [HttpPost("ManagePermissions")]
     public async Task<IActionResult> ManagePermissions(PermissionsFormViewModel request) {
-        if (request.RoleId == null)
+        if (request.RoleID == null)
             return NotFound(Response.Error("역할을 찾을 수 없습니다."));
 
-        var role = await roleManager.FindByIdAsync(request.RoleId);
+        var role = await roleManager.FindByIdAsync(request.RoleID);
         if (role == null) 
             return NotFound(Response.Error("해당 역할을 찾을 수 없습니다."));
 
@@ -71,7 +71,7 @@ public partial class RoleController : Controller {
         if (request.Permissions == null) return Ok(Response.Success("해당 역할의 권한을 다시 설정했습니다!"));
 
         foreach(var permission in request.Permissions) {
-            await roleManager.AddClaimAsync(role, new System.Security.Claims.Claim(DatabaseHelper.USER_PERMISSION_CLAIM, permission));
+            await roleManager.AddClaimAsync(role, new global::System.Security.Claims.Claim(DatabaseHelper.USER_PERMISSION_CLAIM, permission));
         }
 
         return Ok(Response.Success("해당 역할의 권한을 다시 설정했습니다!"));

@@ -33,7 +33,7 @@ public partial class UserController : Controller {
 
     [HttpPost("User")]
     public async Task<IActionResult> Update(UserViewModel request) {
-        if (request.Id == null)
+        if (request.ID == null)
             return BadRequest(Response.Error("Id를 확인하여 주세요."));
 
         if (request.User == null)
@@ -43,7 +43,7 @@ public partial class UserController : Controller {
         if (actor == null)
             return NotFound(Response.Error("해당 사용자를 찾을수 없습니다."));
 
-        if (!await userManager.IsInRoleAsync(actor, "Admin") && request.Role != null && request.Role.Contains("Admin"))
+        if (!await userManager.IsInRoleAsync(actor, "Admin") && request.Roles != null && request.Roles.Contains("Admin"))
             return BadRequest(Response.Error("해당 사용자가 역활을 변경할 권한이 없습니다."));
 
         var user = await userManager.FindByIdAsync(request.User);
@@ -56,8 +56,8 @@ public partial class UserController : Controller {
         if (removeResult.Errors.Any())
             return BadRequest(Response.Error("역활에서 제거했으나 실패하였습니다."));
 
-        if (request.Role != null) {
-            var addResult = await userManager.AddToRolesAsync(user, request.Role);
+        if (request.Roles != null) {
+            var addResult = await userManager.AddToRolesAsync(user, request.Roles);
             if (addResult.Errors.Any())
                 return BadRequest(Response.Error("역활에서 추가했으나 실패하였습니다."));
         }

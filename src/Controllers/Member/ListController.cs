@@ -14,7 +14,7 @@ public class ListController : Controller
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
     public IActionResult Error()
     {
-        return View(new Models.ErrorModel
+        return View(new Models.ErrorViewModel
         {
             RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier
         });
@@ -106,7 +106,7 @@ public class ListController : Controller
     [HttpGet("List/{id}/Approve")]
     public async Task<IActionResult> Approve(int id)
     {
-        var model = new Models.Member.MemberModel();
+        var model = new Models.Account.MemberApprove();
         return View(model);
     }
 

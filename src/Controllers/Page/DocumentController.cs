@@ -28,10 +28,10 @@ namespace belmerel.Controllers.Page {
                 // content and creation time in that order; a NULL in any string column makes
                 // GetString throw.
                 row.ID = reader.GetInt32( 0 );
-                row.Title = reader.GetString( 1 );
+                row.Subject = reader.GetString( 1 );
                 row.Version = reader.GetString( 2 );
                 row.Content = reader.GetString( 3 );
-                row.CTime = reader.GetDateTime( 4 );
+                row.CreatedAt = reader.GetDateTime( 4 );
                 rows.Add( row );
             }
             return View( "Document", rows );
@@ -50,7 +50,7 @@ namespace belmerel.Controllers.Page {
             using var exec = conn.CreateCommand();
             // The creation time is not supplied here and is left to the database.
             exec.CommandText = "INSERT INTO document ( Title,Version,Content ) VALUES( $Title,$Version,$Content )";
-            exec.Parameters.Add( database.NewParam( "Title", request.Title ) );
+            exec.Parameters.Add( database.NewParam( "Title", request.Subject ) );
             exec.Parameters.Add( database.NewParam( "Version", request.Version ) );
             exec.Parameters.Add( database.NewParam( "Content", request.Content ) );
             exec.Prepare();
@@ -93,7 +93,7 @@ namespace belmerel.Controllers.Page {
             // Every column is overwritten, so a field missing from the posted form is stored as
             // whatever its model default binds to.
             exec.CommandText = string.Format( "UPDATE document SET {0} WHERE id = $ID", _set );
-            exec.Parameters.Add( database.NewParam( "Title", request.Title ) );
+            exec.Parameters.Add( database.NewParam( "Title", request.Subject ) );
             exec.Parameters.Add( database.NewParam( "Version", request.Version ) );
             exec.Parameters.Add( database.NewParam( "Content", request.Content ) );
             exec.Parameters.Add( database.NewParam( "ID", request.ID.ToString() ) );

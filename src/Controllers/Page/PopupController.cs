@@ -27,9 +27,9 @@ namespace belmerel.Controllers.Page {
             while ( reader.Read() ) {
                 Popup row = new Popup();
                 row.ID = reader.GetInt32( 0 );
-                row.Title = reader.GetString( 1 );
-                row.Message = reader.GetString( 2 );
-                row.CTime = reader.GetDateTime( 3 );
+                row.Subject = reader.GetString( 1 );
+                row.Content = reader.GetString( 2 );
+                row.CreatedAt = reader.GetDateTime( 3 );
                 rows.Add( row );
             }
             // The reader is closed before PopupCount runs a second query on the same Database
@@ -60,8 +60,8 @@ namespace belmerel.Controllers.Page {
             conn.Open();
             using var exec = conn.CreateCommand();
             exec.CommandText = "INSERT INTO popup ( Title,Message ) VALUES( $Title,$Message )";
-            exec.Parameters.Add( database.NewParam( "Title", request.Title ) );
-            exec.Parameters.Add( database.NewParam( "Message", request.Message ) );
+            exec.Parameters.Add( database.NewParam( "Title", request.Subject ) );
+            exec.Parameters.Add( database.NewParam( "Message", request.Content ) );
             exec.Prepare();
             await exec.ExecuteNonQueryAsync();
             conn.Close();
@@ -96,8 +96,8 @@ namespace belmerel.Controllers.Page {
             // Title and Message are both always written; a missing value replaces the stored text.
             string _set = "Title = $Title,Message = $Message";
             exec.CommandText = string.Format( "UPDATE popup SET {0} WHERE id = $ID", _set );
-            exec.Parameters.Add( database.NewParam( "Title", request.Title ) );
-            exec.Parameters.Add( database.NewParam( "Message", request.Message ) );
+            exec.Parameters.Add( database.NewParam( "Title", request.Subject ) );
+            exec.Parameters.Add( database.NewParam( "Message", request.Content ) );
             exec.Parameters.Add( database.NewParam( "ID", request.ID.ToString() ) );
             await exec.ExecuteNonQueryAsync();
             conn.Close();

@@ -25,7 +25,7 @@ namespace belmerel.Controllers.System {
         public IActionResult Save(BasicForm request) {
             // Only a non-null Site_name re-renders the form; a post without it redirects to Error.
             // Nothing is written to storage here.
-            if ( request.Site_name != null )
+            if ( request.SiteName != null )
                 return View( "Basic" );
             return RedirectToAction( "Error" );
         }

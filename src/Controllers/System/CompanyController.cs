@@ -35,7 +35,7 @@ namespace belmerel.Controllers.System {
             if ( rows.TryGetValue( "Intro", out _value ) )
                 form.Intro = _value;
             if ( rows.TryGetValue( "Address", out _value ) )
-                form.Address = _value;
+                form.CompanyZipCode = _value;
             if ( rows.TryGetValue( "Description", out _value ) )
                 form.Description = _value;
             return View( "Company", form );
@@ -55,10 +55,10 @@ namespace belmerel.Controllers.System {
                 exec.Prepare();
                 exec.ExecuteNonQuery();
             }
-            if ( request.Address != null ) {
+            if ( request.CompanyZipCode != null ) {
                 using var exec = conn.CreateCommand();
                 exec.CommandText = "UPDATE company SET Address = $Address";
-                exec.Parameters.Add( database.NewParam( "Address", request.Address ) );
+                exec.Parameters.Add( database.NewParam( "Address", request.CompanyZipCode ) );
                 exec.Prepare();
                 exec.ExecuteNonQuery();
             }

@@ -45,10 +45,10 @@ namespace belmerel.Controllers.System {
                 exec.Prepare();
                 exec.ExecuteNonQuery();
             }
-            if ( request.Description != null ) {
+            if ( request.MetaDescription != null ) {
                 using var exec = conn.CreateCommand();
                 exec.CommandText = "UPDATE meta SET Description = $Description";
-                exec.Parameters.Add( database.NewParam( "Description", request.Description ) );
+                exec.Parameters.Add( database.NewParam( "Description", request.MetaDescription ) );
                 exec.Prepare();
                 exec.ExecuteNonQuery();
             }

@@ -52,6 +52,11 @@ namespace belmerel.Models.Account
         /// <summary>추가 정보</summary>
         [Comment("추가 정보(JSON)")]
         public string? Additional { get; set; }
+
+        /// <summary>함께 발급된 인증 번호</summary>
+        [Comment("함께 발급된 인증 번호")]
+        [MaxLength(10)]
+        public string? Code { get; set; }
         /// <summary>
         /// Typed view over the Additional JSON column. It is not stored itself, so EF Core saves
         /// changes only through Additional.

@@ -1,5 +1,4 @@
 using belmerel.Constants;
-using belmerel.Models.Board;
 using belmerel.Models.Log;
 using Microsoft.EntityFrameworkCore;
 using System.ComponentModel;
@@ -275,6 +274,16 @@ namespace belmerel.Models.Account
         [DisplayName("탈퇴 일시")]
         [Comment("탈퇴 일시")]
         public DateTime? DeletedAt { get; set; }
+
+        /// <summary>등급 유지 기한</summary>
+        [DisplayName("등급 유지 기한")]
+        [Comment("등급 유지 기한")]
+        public DateTime? GradeDeadline { get; set; }
+
+        /// <summary>가입 방식</summary>
+        [DisplayName("가입 방식")]
+        [Comment("가입 방식")]
+        public RegistrationMethod RegistrationMethod { get; set; } = RegistrationMethod.EmailVerification;
 
         #endregion // Logs
 

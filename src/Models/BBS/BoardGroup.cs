@@ -88,6 +88,13 @@ public class BoardGroup
     public DateTime? UpdatedAt { get; set; }
 
     /// <summary>
+    /// <para>권한 필요 여부</para>
+    /// </summary>
+    [DisplayName("권한 필요 여부")]
+    [Comment("권한 필요 여부")]
+    public bool NeedPermission { get; set; }
+
+    /// <summary>
     /// <para>등록 일시</para>
     /// </summary>
     [DisplayName("등록 일시")]

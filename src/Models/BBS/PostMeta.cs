@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 using Microsoft.EntityFrameworkCore;
 
-using static belmerel.Models.DatabaseExtension;
 
 namespace belmerel.Models.BBS
 {

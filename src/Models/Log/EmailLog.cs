@@ -91,6 +91,12 @@ namespace belmerel.Models.Log
         [DisplayName("등록 일시")]
         public DateTime CreatedAt { get; set; }
 
+        /// <summary>발송 요청 IP</summary>
+        [Comment("발송 요청 IP")]
+        [DisplayName("발송 요청 IP")]
+        [StringLength(45)]
+        public string? SenderIP { get; set; }
+
         /* 관계 */
 
         public virtual Member Member { get; set; } = null!;

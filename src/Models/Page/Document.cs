@@ -52,6 +52,14 @@ namespace belmerel.Models.Page
         public string? Content { get; set; }
 
         /// <summary>
+        /// <para>버전</para>
+        /// </summary>
+        [DisplayName("버전")]
+        [DataType(DataType.Text)]
+        [StringLength(30)]
+        public string? Version { get; set; }
+
+        /// <summary>
         /// 사용 여부
         /// </summary>
         [Required]

@@ -11,6 +11,7 @@ namespace belmerel.Models.Views
         public string UserName { get; set; }
         public string UserEmail { get; set; }
         public List<CheckBoxViewModel>? Roles { get; set; }
+        public List<string>? Permissions { get; set; }
     }
 
     public class CheckBoxViewModel

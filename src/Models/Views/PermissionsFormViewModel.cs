@@ -10,5 +10,6 @@ namespace belmerel.Models.Views
         /// Null when the form posts no claim boxes, so treat null as none selected.
         /// </summary>
         public List<CheckBoxViewModel>? RoleClaims { get; set; }
+        public List<string>? Permissions { get; set; }
     }
 }

@@ -26,5 +26,7 @@ namespace belmerel.Models.Views
         /// Nullable so a user with no roles binds without error.
         /// </summary>
         public IEnumerable<string>? Roles { get; set; }
+        /// <summary>The user whose roles are set.</summary>
+        public string? User { get; set; }
     }
 }

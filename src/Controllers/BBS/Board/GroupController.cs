@@ -14,11 +14,11 @@ public class GroupController : Controller {
 
     [HttpGet("Group")]
     public IActionResult Index() {
-        var boards = Program.database.Boards
+        var boards = Program.database.Board
             .OrderBy(group => group.Order)
             .ToList();
 
-        var groups = Program.database.BoardGroups
+        var groups = Program.database.BoardGroup
             .OrderBy(group => group.Order)
             .ToList();
 
@@ -30,10 +30,10 @@ public class GroupController : Controller {
 
     [HttpPost("Group")]
     public async Task<IActionResult> Save([FromForm]List<BoardGroup> request) {
-        Program.database.BoardGroups.ExecuteDelete();
+        Program.database.BoardGroup.ExecuteDelete();
 
         foreach (var group in request) {
-            Program.database.BoardGroups.Add(new BoardGroup { 
+            Program.database.BoardGroup.Add(new BoardGroup { 
                 Name = group.Name,
                 Order = group.Order,
                 NeedPermission = group.NeedPermission

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
-using DeviceDetectorNET;
 
 namespace belmerel.Controllers.Member.Log;
 
@@ -29,13 +28,13 @@ public partial class LoginController : Controller {
     
     [HttpGet("Login/{id}")]
     public async Task<IActionResult> View([FromRoute]int id) {
-        var log = Program.database.MemberLogins
-            .Where(log => log.Id == id)
+        var log = Program.database.LoginLog
+            .Where(log => log.ID == id)
             .FirstOrDefault();
 
         if (log == null) return NotFound();
 
-        var user = await userManager.FindByIdAsync(log.UserId);
+        var user = await userManager.FindByIdAsync(log.MemberID.ToString());
         if (user == null) return NotFound();
 
         var ip = Networks.GetRealIpAddress(HttpContext);
@@ -51,11 +50,11 @@ public partial class LoginController : Controller {
     
     [HttpGet("Login/{id}/Delete")]
     public async Task<IActionResult> Delete(int id) {
-        var log = Program.database.MemberLogins
-            .FirstOrDefault(log => log.Id == id);
+        var log = Program.database.LoginLog
+            .FirstOrDefault(log => log.ID == id);
         if (log == null) return NotFound();
 
-        Program.database.MemberLogins.Remove(log);
+        Program.database.LoginLog.Remove(log);
         Program.database.SaveChanges();
 
         return new JsonResult(new {
@@ -65,8 +64,8 @@ public partial class LoginController : Controller {
 
     [HttpPost("Login/Delete")]
     public async Task<IActionResult> Delete([FromForm] int[] ids) {
-        var logs = Program.database.MemberLogins.Where(log => ids.Contains(log.Id)).ToList();
-        Program.database.MemberLogins.RemoveRange(logs);
+        var logs = Program.database.LoginLog.Where(log => ids.Contains(log.ID)).ToList();
+        Program.database.LoginLog.RemoveRange(logs);
         Program.database.SaveChanges();
 
         return new JsonResult(new {

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
-using DeviceDetectorNET;
 
 namespace belmerel.Controllers.Member.Log;
 
@@ -29,11 +28,11 @@ public class NameController : Controller {
 
     [HttpGet("Name/{id}/Delete")]
     public async Task<IActionResult> Delete(int id) {
-        var name = Program.database.MemberNames
-            .FirstOrDefault(name => name.Id == id);
+        var name = Program.database.NameChangeLog
+            .FirstOrDefault(name => name.ID == id);
         if (name == null) return NotFound();
 
-        Program.database.MemberNames.Remove(name);
+        Program.database.NameChangeLog.Remove(name);
         Program.database.SaveChanges();
 
         return new JsonResult(new {
@@ -43,8 +42,8 @@ public class NameController : Controller {
 
     [HttpPost("Name/Delete")]
     public async Task<IActionResult> Delete([FromForm] int[] ids) {
-        var logs = Program.database.MemberNames.Where(log => ids.Contains(log.Id)).ToList();
-        Program.database.MemberNames.RemoveRange(logs);
+        var logs = Program.database.NameChangeLog.Where(log => ids.Contains(log.ID)).ToList();
+        Program.database.NameChangeLog.RemoveRange(logs);
         Program.database.SaveChanges();
 
         return new JsonResult(new {

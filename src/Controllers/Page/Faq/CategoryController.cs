@@ -23,8 +23,8 @@ namespace belmerel.Controllers.Page.Faq {
             while ( reader.Read() ) {
                 Models.Page.Faq.FaqCategory row = new Models.Page.Faq.FaqCategory();
                 row.ID = reader.GetInt32( 0 );
-                row.Name = reader.GetString( 1 );
-                row.CTime = reader.GetDateTime( 2 );
+                row.Subject = reader.GetString( 1 );
+                row.CreatedAt = reader.GetDateTime( 2 );
                 rows.Add( row );
             }
             return View( "Faq", rows );
@@ -44,8 +44,8 @@ namespace belmerel.Controllers.Page.Faq {
             foreach( var row in request ) {
                 // Rows with no name are skipped, so blank entries in the posted list add nothing.
                 // The inserts are not in a transaction; a failure keeps earlier ones.
-                if ( row.Name == null ) continue;
-                exec.Parameters[ "$Name" ].Value = row.Name;
+                if ( row.Subject == null ) continue;
+                exec.Parameters[ "$Name" ].Value = row.Subject;
                 await exec.ExecuteNonQueryAsync();
             }
             conn.Close();

@@ -25,8 +25,8 @@ namespace belmerel.Controllers.Page.Faq {
             while ( reader.Read() ) {
                 Models.Page.Faq.FaqCategory row = new Models.Page.Faq.FaqCategory();
                 row.ID = reader.GetInt32( 0 );
-                row.Name = reader.GetString( 1 );
-                row.CTime = reader.GetDateTime( 2 );
+                row.Subject = reader.GetString( 1 );
+                row.CreatedAt = reader.GetDateTime( 2 );
                 rows.Add( row );
             }
             ViewData["categorys"] = rows;
@@ -45,11 +45,11 @@ namespace belmerel.Controllers.Page.Faq {
                 // Columns are read by position: id, category id, title, description, content,
                 // update time, creation time.
                 row.CategoryID = reader.GetInt32( 1 );
-                row.Title = reader.GetString( 2 );
+                row.Question = reader.GetString( 2 );
                 row.Description = reader.GetString( 3 );
-                row.Content = reader.GetString( 4 );
-                row.UTime = reader.GetDateTime( 5 );
-                row.CTime = reader.GetDateTime( 6 );
+                row.Answer = reader.GetString( 4 );
+                row.UpdatedAt = reader.GetDateTime( 5 );
+                row.CreatedAt = reader.GetDateTime( 6 );
                 rows.Add( row );
             }
             reader.Close();
@@ -87,9 +87,9 @@ namespace belmerel.Controllers.Page.Faq {
             exec.CommandText = "INSERT INTO item ( CategoryID,Title,Description,Content ) VALUES( $CategoryID,$Title,$Description,$Content )";
             // CategoryID is sent as text and not checked against the category table here.
             exec.Parameters.Add( database.NewParam( "CategoryID", request.CategoryID.ToString() ) );
-            exec.Parameters.Add( database.NewParam( "Title", request.Title ) );
+            exec.Parameters.Add( database.NewParam( "Title", request.Question ) );
             exec.Parameters.Add( database.NewParam( "Description", request.Description ) );
-            exec.Parameters.Add( database.NewParam( "Content", request.Content ) );
+            exec.Parameters.Add( database.NewParam( "Content", request.Answer ) );
             exec.Prepare();
             await exec.ExecuteNonQueryAsync();
             conn.Close();
@@ -126,9 +126,9 @@ namespace belmerel.Controllers.Page.Faq {
             string _set = "CategoryID = $CategoryID,Title = $Title,Description = $Description,Content = $Content";
             exec.CommandText = string.Format( "UPDATE item SET {0} WHERE id = $ID", _set );
             exec.Parameters.Add( database.NewParam( "CategoryID", request.CategoryID.ToString() ) );
-            exec.Parameters.Add( database.NewParam( "Title", request.Title ) );
+            exec.Parameters.Add( database.NewParam( "Title", request.Question ) );
             exec.Parameters.Add( database.NewParam( "Description", request.Description ) );
-            exec.Parameters.Add( database.NewParam( "Content", request.Content ) );
+            exec.Parameters.Add( database.NewParam( "Content", request.Answer ) );
             exec.Parameters.Add( database.NewParam( "ID", request.ID.ToString() ) );
             exec.Prepare();
             await exec.ExecuteNonQueryAsync();

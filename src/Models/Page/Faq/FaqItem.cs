@@ -53,6 +53,13 @@ namespace belmerel.Models.Page.Faq
         public string Answer { get; set; } = null!;
 
         /// <summary>
+        /// <para>설명</para>
+        /// </summary>
+        [DisplayName("설명")]
+        [DataType(DataType.Text)]
+        public string? Description { get; set; }
+
+        /// <summary>
         /// Indexed for sorting; equal values are not prevented, so ties come back in no fixed order
         /// unless a second sort key is added.
         /// </summary>

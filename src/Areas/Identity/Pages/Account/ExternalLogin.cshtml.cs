@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Text;
+using System.Security.Claims;
 using System.Text.Encodings.Web;
 using belmerel.Models.Interfaces;
 using Microsoft.AspNetCore.Authorization;
