@@ -88,7 +88,7 @@ public class Database
         conn.Open();
         var exec = conn.CreateCommand();
         exec.CommandText = sql;
-        exec.Parameters.AddRange(parameters.Where(p => p != null).ToArray());
+        exec.Parameters.AddRange(parameters.OfType<SqliteParameter>());
         return exec.ExecuteReader(CommandBehavior.CloseConnection);
     }
 
