@@ -115,7 +115,7 @@ namespace belmerel.Services
 
                 var principal = tokenHandler.ValidateToken(accessToken, tokenValidationParameters, out _);
 
-                var memberIDClaim = principal.Claims;
+                var memberIDClaim = principal.Claims.Where(claim => claim.Type == System.Security.Claims.ClaimTypes.NameIdentifier);
                 if (memberIDClaim != null && int.TryParse(memberIDClaim.Last().Value, out int memberID))
                 {
                     return new MemberRepository().FindMemberByID(memberID).GetAwaiter().GetResult();

@@ -33,11 +33,19 @@ public partial class AccountController : ControllerBase {
         var user = await userManager.GetUserAsync(contextAccessor.HttpContext.User);
         if (user == null) return BadRequest(ResultDto.Fail("유저를 찾을 수 없습니다."));
 
+        var before = user.Name;
         user.Name = request.nickname;
         
         var results = await userManager.UpdateAsync(user);
         if (!results.Succeeded)
             return BadRequest(ResultDto.Fail("닉네임을 변경에 실패하였습니다."));
+
+        var member = Program.database.Member.Find(int.Parse(user.Id))!;
+        member.Name = request.nickname;
+        member.LastNameChangedAt = DateTime.Now;
+        Program.database.NameChangeLog.Add(new Models.Log.NameChangeLog {
+            MemberID = member.ID, BeforeName = before ?? string.Empty, AfterName = request.nickname, CreatedAt = DateTime.Now });
+        Program.database.SaveChanges();
 
         return Ok(ResultDto.Success(new { }));
     }
