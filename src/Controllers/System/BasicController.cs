@@ -9,6 +9,7 @@ namespace belmerel.Controllers.System {
     [Authorize]
     [Route( "System" )]
     public class BasicController: Controller {
+        [HttpGet( "Basic/Error" )]
         [ResponseCache( Duration = 0, Location = ResponseCacheLocation.None, NoStore = true )]
         public IActionResult Error() {
             // Error reuses the Basic view with an ErrorViewModel instead of a dedicated error

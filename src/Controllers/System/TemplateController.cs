@@ -9,6 +9,7 @@ namespace belmerel.Controllers.System {
     [Authorize]
     [Route( "System" )]
     public class TemplateController: Controller {
+        [HttpGet( "Template/Error" )]
         [ResponseCache( Duration = 0, Location = ResponseCacheLocation.None, NoStore = true )]
         public IActionResult Error() {
             return View( "Email", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
