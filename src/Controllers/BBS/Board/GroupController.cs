@@ -34,6 +34,7 @@ public class GroupController : Controller {
 
         foreach (var group in request) {
             Program.database.BoardGroup.Add(new BoardGroup { 
+                Code = group.Code,
                 Name = group.Name,
                 Order = group.Order,
                 NeedPermission = group.NeedPermission
