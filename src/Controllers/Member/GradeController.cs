@@ -4,6 +4,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
+using belmerel.Data;
+using Microsoft.EntityFrameworkCore;
 
 namespace belmerel.Controllers.Member;
 
@@ -23,7 +25,8 @@ public class GradeController : Controller
     [HttpGet("Grade")]
     public IActionResult Index()
     {
-        return View();
+        using var context = ContextFactory.Create;
+        return View(context.MemberGrade.OrderBy(grade => grade.Id).ToList());
     }
 
     [HttpGet("Grade/Write")]
@@ -65,7 +68,13 @@ public class GradeController : Controller
                             await using Stream fs = Image.OpenReadStream();
                             await service.FileUpload(fs, folder, convertType);
                         }));
+            if (!result.Success) return BadRequest(new { code = 400, message = result.Message });
+            request.Icon = result.Path;
         }
+
+        using var context = ContextFactory.Create;
+        context.MemberGrade.Add(request);
+        await context.SaveChangesAsync();
 
         return Ok(new
         {
@@ -77,14 +86,22 @@ public class GradeController : Controller
     [HttpGet("Grade/{id}/Edit")]
     public async Task<IActionResult> Edit(int id)
     {
-        await Task.CompletedTask;
+        using var context = ContextFactory.Create;
+        var grade = await context.MemberGrade.FindAsync(id);
+        if (grade == null) return NotFound();
 
-        return View();
+        return View(grade);
     }
 
     [HttpPost("Grade/Update")]
     public async Task<IActionResult> Update(Models.Account.MemberGrade request, IFormFile Image, [FromForm] bool IsImageRemove = false)
     {
+        using var context = ContextFactory.Create;
+        var grade = await context.MemberGrade.FindAsync(request.Id);
+        if (grade == null) return NotFound(new { code = 404, message = "등급을 찾을 수 없습니다." });
+        var icon = grade.Icon;
+        grade.Name = request.Name;
+
         // The folder settings are read only when a new image is sent; the removal below builds its
         // own path.
         if (Image != null)
@@ -110,10 +127,12 @@ public class GradeController : Controller
                             await using Stream fs = Image.OpenReadStream();
                             await service.FileUpload(fs, folder, convertType);
                         }));
+            if (!result.Success) return BadRequest(new { code = 400, message = result.Message });
+            grade.Icon = result.Path;
         }
 
-        // The removal path is built from Program.StoragePath and the grade id, not from the upload
-        // folder above, so the two must point at the same place for a removal to match an upload.
+        // The removal removes the icon stored before this update (the file an earlier upload wrote
+        // in the GradeIcon folder); a new image sent with it stays.
         if (IsImageRemove)
         {
             var task = Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
@@ -121,10 +140,12 @@ public class GradeController : Controller
                 {
                     // request.Id is taken from the posted form, so the id the form sends decides
                     // which icon is removed.
-                    await service.FileDelete(Path: Path.Combine(Program.StoragePath, "GradeIcon", request.Id.ToString()));
+                    await service.FileDelete(Path: Path.Combine(Program.StoragePath, "GradeIcon", Path.GetFileName(icon)));
                 }));
             await task;
+            if (Image == null) grade.Icon = null;
         }
+        await context.SaveChangesAsync();
 
         return Ok(new
         {
@@ -136,7 +157,14 @@ public class GradeController : Controller
     [HttpGet("Grade/{id}/Delete")]
     public async Task<IActionResult> Delete(int id)
     {
-        await Task.CompletedTask;
+        using var context = ContextFactory.Create;
+        var grade = await context.MemberGrade.FindAsync(id);
+        if (grade == null) return NotFound(new { code = 404, message = "등급을 찾을 수 없습니다." });
+
+        // Members of the grade keep no grade.
+        await context.Member.Where(member => member.GradeID == id).ExecuteUpdateAsync(set => set.SetProperty(member => member.GradeID, (int?)null));
+        context.MemberGrade.Remove(grade);
+        await context.SaveChangesAsync();
 
         return Ok(new
         {
