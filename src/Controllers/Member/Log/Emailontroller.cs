@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
+using belmerel.Models.Database;
 
 namespace belmerel.Controllers.Member.Log;
 
@@ -29,8 +30,9 @@ public class Emailontroller : Controller
     }
 
     /// <summary>
-    /// Paging defaults to page 1 with 10 rows; startAt and endAt are plain strings, not parsed
-    /// dates.
+    /// Paging defaults to page 1 with 10 rows; startAt and endAt are plain strings, read as the
+    /// first and last day of the log (an unreadable one is ignored); search picks the field the
+    /// keyword is looked for in (1 to address, 2 to name, 3 subject).
     /// </summary>
     [HttpGet("Email")]
     public async Task<IActionResult> Index([FromQuery] int page = 1, int perPage = 10,
@@ -39,13 +41,31 @@ public class Emailontroller : Controller
         string              startAt = null,
         string              endAt   = null)
     {
-        return View();
+        var query = Program.database.EmailLog.AsQueryable();
+        if (!string.IsNullOrEmpty(keyword))
+        {
+            query = search switch
+            {
+                1 => query.Where(log => log.ToAddress.Contains(keyword)),
+                2 => query.Where(log => log.ToName.Contains(keyword)),
+                3 => query.Where(log => log.Subject.Contains(keyword)),
+                _ => query
+            };
+        }
+        if (DateTime.TryParse(startAt, out var start)) query = query.Where(log => log.CreatedAt >= start.Date);
+        if (DateTime.TryParse(endAt, out var end)) query = query.Where(log => log.CreatedAt < end.Date.AddDays(1));
+
+        return View(await PaginatedList<Models.Log.EmailLog>.CreateAsync(query.OrderByDescending(log => log.ID), page, perPage));
     }
 
     [HttpGet("Email/{id}/Delete")]
     public async Task<IActionResult> Delete(int id)
     {
-        await Task.CompletedTask;
+        var log = Program.database.EmailLog.FirstOrDefault(log => log.ID == id);
+        if (log == null) return NotFound(new { code = 404, message = "" });
+
+        Program.database.EmailLog.Remove(log);
+        await Program.database.SaveChangesAsync();
 
         return Ok(new
         {
@@ -60,7 +80,8 @@ public class Emailontroller : Controller
     [HttpPost("Email/Delete")]
     public async Task<IActionResult> Delete([FromForm] int[] ids)
     {
-        await Task.CompletedTask;
+        Program.database.EmailLog.RemoveRange(Program.database.EmailLog.Where(log => ids.Contains(log.ID)));
+        await Program.database.SaveChangesAsync();
 
         return Ok(new
         {

@@ -1,5 +1,6 @@
 using belmerel.Models;
 using belmerel.Models.Database;
+using belmerel.Models.Log;
 using belmerel.Models.Views;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
@@ -14,7 +15,16 @@ public class NameController : Controller {
 
     [HttpGet("Name")]
     public async Task<IActionResult> Index([FromQuery] int page = 1, int perPage = 10, byte? search = null, string? keyword = null, string? startAt = null, string? endAt = null) {
-        
+        var query = Program.database.NameChangeLog.AsQueryable();
+        if (!string.IsNullOrEmpty(keyword)) {
+            query = search switch {
+                1 => query.Where(log => log.BeforeName.Contains(keyword)),
+                2 => query.Where(log => log.AfterName.Contains(keyword)),
+                _ => query
+            };
+        }
+        if (DateTime.TryParse(startAt, out var start)) query = query.Where(log => log.CreatedAt >= start.Date);
+        if (DateTime.TryParse(endAt, out var end)) query = query.Where(log => log.CreatedAt < end.Date.AddDays(1));
 
         ViewBag.CurrentPage = page;
         ViewBag.PerPage = perPage;
@@ -23,7 +33,7 @@ public class NameController : Controller {
         ViewBag.StartAt = startAt;
         ViewBag.EndAt = endAt;
         
-        return View();
+        return View(await PaginatedList<NameChangeLog>.CreateAsync(query.OrderByDescending(log => log.ID), page, perPage));
     }
 
     [HttpGet("Name/{id}/Delete")]
