@@ -13,6 +13,7 @@ namespace belmerel.Controllers.Member;
 [Route("Member")]
 public class GradeController : Controller
 {
+    [HttpGet("Grade/Error")]
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
     public IActionResult Error()
     {

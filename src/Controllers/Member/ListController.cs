@@ -15,6 +15,7 @@ namespace belmerel.Controllers.Member;
 [Route("Member")]
 public class ListController : Controller
 {
+    [HttpGet("List/Error")]
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
     public IActionResult Error()
     {
