@@ -10,9 +10,10 @@ namespace belmerel.Controllers.Page {
     [Authorize]
     [Route( "Page" )]
     public class DocumentController: Controller {
+        [Route( "Document/Error" )]
         [ResponseCache( Duration = 0, Location = ResponseCacheLocation.None, NoStore = true )]
         public IActionResult Error() {
-            return View( "Document", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
+            return View( "Error", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
         }
 
         [HttpGet( "Document" )]

@@ -12,9 +12,10 @@ namespace belmerel.Controllers.Page {
     [Authorize]
     [Route( "Page" )]
     public class PopupController: Controller {
+        [Route( "Popup/Error" )]
         [ResponseCache( Duration = 0, Location = ResponseCacheLocation.None, NoStore = true )]
         public IActionResult Error() {
-            return View( "Popup", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
+            return View( "Error", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
         }
 
         [HttpGet( "Popup" )]

@@ -9,9 +9,10 @@ namespace belmerel.Controllers.Page.Faq {
     [Authorize]
     [Route( "Page" )]
     public class CategoryController: Controller {
+        [Route( "Faq/Error" )]
         [ResponseCache( Duration = 0, Location = ResponseCacheLocation.None, NoStore = true )]
         public IActionResult Error() {
-            return View( "Faq", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
+            return View( "Error", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
         }
 
         [HttpGet( "Faq" )]
