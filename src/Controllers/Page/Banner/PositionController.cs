@@ -12,6 +12,7 @@ namespace belmerel.Controllers.Page.Banner;
 [Route("Page")]
 public class PositionController : Controller
 {
+    [Route("Banner/Error")]
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
     public IActionResult Error()
     {
@@ -24,16 +25,35 @@ public class PositionController : Controller
     [HttpGet("Banner")]
     public IActionResult Index()
     {
-        return View();
+        using var context = Data.ContextFactory.Create;
+        return View(context.BannerPosition.OrderBy(x => x.ID).ToList());
     }
 
     /// <summary>
-    /// The whole set of positions arrives in one form post as an indexed list.
+    /// The whole set of positions arrives in one form post as an indexed list; stored positions
+    /// missing from the set are removed with their items.
     /// </summary>
     [HttpPost("Banner")]
     public async Task<IActionResult> Save([FromForm] List<Models.Page.Banner.BannerPosition> request)
     {
-        await Task.CompletedTask;
+        using var context = Data.ContextFactory.Create;
+        var stored = context.BannerPosition.ToList();
+        context.BannerPosition.RemoveRange(stored.Where(x => !request.Any(r => r.ID == x.ID)));
+        foreach (var row in request)
+        {
+            var position = stored.FirstOrDefault(x => row.ID > 0 && x.ID == row.ID);
+            if (position == null)
+            {
+                row.CreatedAt = DateTime.Now;
+                context.BannerPosition.Add(row);
+                continue;
+            }
+            position.Code = row.Code;
+            position.Subject = row.Subject;
+            position.IsActive = row.IsActive;
+            position.UpdatedAt = DateTime.Now;
+        }
+        await context.SaveChangesAsync();
         return Ok(new
         {
             code = 200,
