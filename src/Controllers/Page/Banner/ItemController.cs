@@ -5,17 +5,20 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Configuration;
+using Microsoft.EntityFrameworkCore;
 
 namespace belmerel.Controllers.Page.Banner;
 
 /// <summary>
 /// Every action requires an authenticated user; the route prefix makes item URLs live under
-/// Page/Banner.
+/// Page/Banner. Named apart from the FAQ ItemController, since links and redirects find a
+/// controller by its name.
 /// </summary>
 [Authorize]
 [Route("Page/Banner")]
-public class ItemController : Controller
+public class BannerItemController : Controller
 {
+    [Route("Item/Error")]
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
     public IActionResult Error()
     {
@@ -27,13 +30,17 @@ public class ItemController : Controller
 
     public override void OnActionExecuting(ActionExecutingContext context)
     {
-       
+        using var database = Data.ContextFactory.Create;
+        ViewData["positions"] = database.BannerPosition.OrderBy(x => x.ID).ToList();
     }
 
     [HttpGet("Item/{positionID?}")]
-    public IActionResult Index(int? positionID, [FromQuery] int page = 1)
+    public async Task<IActionResult> Index(int? positionID, [FromQuery] int page = 1)
     {
-        return View();
+        using var context = Data.ContextFactory.Create;
+        var query = context.BannerItem.Where(x => positionID == null || x.PositionID == positionID)
+            .OrderBy(x => x.PositionID).ThenBy(x => x.Order).ThenBy(x => x.ID);
+        return View(await Models.Database.PaginatedList<Models.Page.Banner.BannerItem>.CreateAsync(query, page, 10));
     }
 
     //작성screen
@@ -45,7 +52,7 @@ public class ItemController : Controller
 
     //작성
     [HttpPost("Item/Create")]
-    public async Task<IActionResult> Create(Models.Page.Banner.BannerItem request, IFormFile Image)
+    public async Task<IActionResult> Create(Models.Page.Banner.BannerItem request, IFormFile? Image)
     {
         if (!ModelState.IsValid)
         {
@@ -83,6 +90,13 @@ public class ItemController : Controller
                             await using Stream fs = Image.OpenReadStream();
                             await service.FileUpload(fs, folder, convertType);
                         }));
+            request.Image = result.Path;
+        }
+        using (var context = Data.ContextFactory.Create)
+        {
+            request.CreatedAt = DateTime.Now;
+            context.BannerItem.Add(request);
+            await context.SaveChangesAsync();
         }
         {
             // A banner message is published on the Redis broadcast channel so other servers
@@ -107,26 +121,36 @@ public class ItemController : Controller
     [HttpGet("Item/{id}/Edit")]
     public async Task<IActionResult> Edit(int id)
     {
-        await Task.CompletedTask;
-
-        return View();
+        using var context = Data.ContextFactory.Create;
+        var item = await context.BannerItem.FindAsync(id);
+        if (item == null)
+            return RedirectToAction("Error");
+        return View(item);
     }
 
     //수정
     [HttpPost("Item/Update")]
-    public async Task<IActionResult> Update(Models.Page.Banner.BannerItem request, IFormFile Image, [FromForm] bool IsImageRemove = false)
+    public async Task<IActionResult> Update(Models.Page.Banner.BannerItem request, IFormFile? Image, [FromForm] bool IsImageRemove = false)
     {
         if (!ModelState.IsValid)
         {
             return BadRequest(ModelState);
         }
 
+        using var context = Data.ContextFactory.Create;
+        var item = await context.BannerItem.FindAsync(request.ID);
+        if (item == null)
+            return NotFound();
+        request.Image = IsImageRemove ? null : item.Image;
+        request.Views = item.Views;
+        request.CreatedAt = item.CreatedAt;
+        request.UpdatedAt = DateTime.Now;
+
         var fileSettingSection = Program.Configuration.GetSection("Components:StorageServices:FileSettings");
         var fileSettings = fileSettingSection.Get<Core.Implements.Services.Storages.FileSettings>();
 
         var folderMatched = fileSettings.FolderMatched.First(x => x.Value.SubPath == Constants.WebRoute.BANNER);
-        // The folder is built before the image check because both the upload and the removal below
-        // use it.
+        // The folder is built before the image check; the upload below uses it.
         var folder = (Path: Path.Combine("wwwroot", fileSettings.FileUploadRootSubPath, "BannerItem"), 
                         Left: folderMatched.Value.Left, 
                         Top: folderMatched.Value.Top, 
@@ -148,19 +172,22 @@ public class ItemController : Controller
                             await using Stream fs = Image.OpenReadStream();
                             await service.FileUpload(fs, folder, convertType);
                         }));
+            request.Image = result.Path;
         }
 
-        // Removal runs after any upload, so a request with both a new image and the remove flag
-        // acts on the same folder in that order.
-        if (IsImageRemove)
+        // Removal deletes the item's stored image file; a new image sent with the remove flag is
+        // kept.
+        if (IsImageRemove && item.Image != null)
         {
             var task = Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                 await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                 {
-                    await service.FileDelete(folder);
+                    await service.FileDelete(Path.Combine("wwwroot", item.Image.TrimStart('/')));
                 }));
             await task;
         }
+        context.Entry(item).CurrentValues.SetValues(request);
+        await context.SaveChangesAsync();
         {
             // Every successful update publishes the banner refresh message, with or without an
             // image change.
@@ -182,7 +209,8 @@ public class ItemController : Controller
     [HttpGet("Item/{id}/Delete")]
     public async Task<IActionResult> Delete(int id)
     {
-        await Task.CompletedTask;
+        using var context = Data.ContextFactory.Create;
+        await context.BannerItem.Where(x => x.ID == id).ExecuteDeleteAsync();
 
         return Ok(new
         {
@@ -195,7 +223,8 @@ public class ItemController : Controller
     [HttpPost("Item/Delete")]
     public async Task<IActionResult> Delete([FromForm] int[] ids)
     {
-        await Task.CompletedTask;
+        using (var context = Data.ContextFactory.Create)
+            await context.BannerItem.Where(x => ids.Contains(x.ID)).ExecuteDeleteAsync();
         {
             // Batch delete also broadcasts the refresh, even for an empty id list.
             await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
