@@ -24,7 +24,8 @@ public class Database
 
     public SqliteConnection Connect() => new(connectionString);
 
-    public SqliteParameter NewParam(string name, object? value = null) => new("$" + name, value ?? DBNull.Value);
+    /// <summary>A value left empty (null) goes in as empty text: the pages' text columns are NOT NULL.</summary>
+    public SqliteParameter NewParam(string name, object? value = null) => new("$" + name, value ?? "");
 
     /// <summary>Applies the schema file when its tables are missing.</summary>
     public static void EnsureCreated(string connectionString, string schemaPath)
@@ -106,10 +107,11 @@ public class Database
 public static class SqliteConnectionExtensions
 {
     /// <summary>The first row of the query as column name and text value; empty when there is no row.</summary>
-    public static Dictionary<string, string?> Query(this SqliteConnection conn, string sql)
+    public static Dictionary<string, string?> Query(this SqliteConnection conn, string sql, params SqliteParameter[] parameters)
     {
         using var exec = conn.CreateCommand();
         exec.CommandText = sql;
+        exec.Parameters.AddRange(parameters);
         using var reader = exec.ExecuteReader();
         var row = new Dictionary<string, string?>();
         if (reader.Read())

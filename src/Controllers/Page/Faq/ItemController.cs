@@ -12,9 +12,10 @@ namespace belmerel.Controllers.Page.Faq {
     [Authorize]
     [Route( "Page/Faq" )]
     public class ItemController: Controller {
+        [Route( "Item/Error" )]
         [ResponseCache( Duration = 0, Location = ResponseCacheLocation.None, NoStore = true )]
         public IActionResult Error() {
-            return View( "FaqItem", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
+            return View( "Error", new Models.ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier } );
         }
 
         // 重载以在 Action 执行之前为 FaqCategory 预加载数据
