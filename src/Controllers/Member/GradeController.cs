@@ -139,8 +139,6 @@ public class GradeController : Controller
             var task = Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                 await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                 {
-                    // request.Id is taken from the posted form, so the id the form sends decides
-                    // which icon is removed.
                     await service.FileDelete(Path: Path.Combine(Program.StoragePath, "GradeIcon", Path.GetFileName(icon)));
                 }));
             await task;
