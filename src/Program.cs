@@ -77,8 +77,9 @@ Program.database = ContextFactory.Create;
 
 // Settings missing from the Config table come from the Config section.
 var configs = new ConfigRepository();
+var stored = configs.GetAll();
 foreach (var (key, value) in builder.Configuration.GetSection("Config").AsEnumerable(makePathsRelative: true))
-    if (value != null && configs.GetAll().ContainsKey(key) is false)
+    if (value != null && stored.ContainsKey(key) is false)
         configs.Add(new Config { Key = key, Value = value, CreatedAt = DateTime.Now });
 
 Globals.Config.Version = builder.Configuration["AppConfig:AppVersion"] ?? string.Empty;

@@ -15,9 +15,6 @@ public static class HyperLinkFactory
     {
         var token = new EmailVerifyTokenRepository()
             .GenerateTokenAsync(Email, VerificationType.Registration, AdditionalData).GetAwaiter().GetResult();
-        return type switch
-        {
-            _ => $"{Globals.Config.BaseURL.TrimEnd('/')}/api/auth/verify-email/{Uri.EscapeDataString(token)}",
-        };
+        return $"{Globals.Config.BaseURL.TrimEnd('/')}/api/auth/verify-email/{Uri.EscapeDataString(token)}";
     }
 }
