@@ -13,8 +13,9 @@ public static class Globals
 {
     public static GlobalConfig Config { get; } = new();
 
-    /// <summary>Address of the client whose request sends the next mail.</summary>
-    public static string? SenderIP { get; set; }
+    /// <summary>Address of the client whose request sends the mail.</summary>
+    public static string? SenderIP =>
+        HttpContextGetter.HttpContext is { } context ? Networks.GetRealIpAddress(context) : null;
 }
 
 public static class HttpContextGetter

@@ -73,7 +73,6 @@ using (var scope = app.Services.CreateScope())
 }
 belmerel.Database.EnsureCreated(builder.Configuration.GetConnectionString("PageConnection")!,
     Path.Combine(Program.ContentRoot, "page.sql"));
-Program.database = ContextFactory.Create;
 
 // Settings missing from the Config table come from the Config section.
 var configs = new ConfigRepository();
@@ -102,8 +101,9 @@ app.Run();
 
 public partial class Program
 {
-    /// <summary>The context that the admin controllers share.</summary>
-    public static DefaultDbContext database = null!;
+    /// <summary>The context of the current request, the one AddDbContext registers.</summary>
+    public static DefaultDbContext database =>
+        HttpContextGetter.HttpContext!.RequestServices.GetRequiredService<DefaultDbContext>();
     public static IConfiguration Configuration = null!;
     public static string ContentRoot = string.Empty;
     /// <summary>Uploads, under the content root.</summary>

@@ -247,4 +247,16 @@ public class AdminSiteTests(AppFixture app)
         Assert.DoesNotContain("value=\"Old\"", page);
         Assert.True(page.IndexOf("value=\"First\"") < page.IndexOf("value=\"Second\""));
     }
+
+    [Fact]
+    public async Task AFailedGroupSaveDoesNotBreakTheNextOne()
+    {
+        var client = await app.SignedInAsync();
+
+        var failed = await Post(client, "/BBS/Board/Group", ("request.index", "0"), ("request[0].Order", "1"), ("request[0].Code", "empty"));
+        var saved = await Post(client, "/BBS/Board/Group", ("request.index", "0"), ("request[0].Order", "1"), ("request[0].Code", "kept"), ("request[0].Name", "Kept"));
+
+        Assert.Equal(InternalServerError, failed.StatusCode);
+        Assert.Equal(OK, saved.StatusCode);
+    }
 }

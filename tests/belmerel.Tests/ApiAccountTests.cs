@@ -192,18 +192,37 @@ public class ApiAccountTests(AppFixture app)
     }
 
     [Fact]
-    public async Task ChangeNicknameRenamesAndWritesTheNameChangeLog()
+    public async Task ChangeNicknameRenamesWritesTheNameChangeLogAndRefusesATakenName()
     {
         var member = await MemberAsync();
+        var other = await MemberAsync();
         string nickname = Unique("r");
 
         var response = await member.Client.PostAsJsonAsync("/api/account/change-nickname", new { nickname });
+        var taken = await other.Client.PostAsJsonAsync("/api/account/change-nickname", new { nickname });
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, taken.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await member.Client.GetAsync("/api/account/login-log")).StatusCode);
         using var context = belmerel.Data.ContextFactory.Create;
         Assert.Contains(context.NameChangeLog, log => log.MemberID == member.Id && log.AfterName == nickname);
         Assert.Equal(nickname, (await Json(await member.Client.GetAsync("/api/auth/verify-token")))
             .GetProperty("body").GetProperty("name").GetString());
+    }
+
+    [Fact]
+    public async Task TheMailLogHoldsTheAddressOfTheClientThatSentTheMail()
+    {
+        var admin = await app.SignedInAsync();
+        admin.DefaultRequestHeaders.Add("X-Forwarded-For", "198.51.100.1");
+        await AppFixture.PostFormAsync(admin, "/System/Test", new() { ["toAddress"] = Unique("t") + "@api.test" });
+        var client = app.Anonymous();
+        client.DefaultRequestHeaders.Add("X-Forwarded-For", "198.51.100.2");
+
+        var (_, email) = await RegisterAsync(client);
+
+        using var context = belmerel.Data.ContextFactory.Create;
+        Assert.Equal("198.51.100.2", context.EmailLog.Single(log => log.ToAddress == email).SenderIP);
     }
 
     [Fact]

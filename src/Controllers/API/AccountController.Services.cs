@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Identity;
 
 namespace belmerel.Controllers.API;
 
-public partial class AccountController(UserManager<IUser> userManager, IHttpContextAccessor contextAccessor)
+public partial class AccountController(UserManager<IUser> userManager, IHttpContextAccessor contextAccessor,
+    Repository.IMemberRepository memberRepository)
 {
 }

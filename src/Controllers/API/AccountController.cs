@@ -32,6 +32,8 @@ public partial class AccountController : ControllerBase {
 
         var user = await userManager.GetUserAsync(contextAccessor.HttpContext.User);
         if (user == null) return BadRequest(ResultDto.Fail("유저를 찾을 수 없습니다."));
+        if (request.nickname != user.Name && await memberRepository.IsExistNickname(request.nickname))
+            return BadRequest(ResultDto.Fail("이미 사용중인 닉네임입니다."));
 
         var before = user.Name;
         user.Name = request.nickname;
