@@ -13,7 +13,10 @@ namespace belmerel.Services;
 /// </summary>
 public class ApplicationService(IConfigRepository configRepository) : IApplicationService
 {
-    public Task<ResultDto> ConfigAsync() => Task.FromResult(ResultDto.Success(configRepository.GetAll()));
+    /// <summary>The public settings: all but the token and mail server secrets.</summary>
+    public Task<ResultDto> ConfigAsync() => Task.FromResult(ResultDto.Success(configRepository.GetAll()
+        .Where(config => !config.Key.StartsWith("jwt:") && !config.Key.StartsWith("smtp:"))
+        .ToDictionary()));
 
     public Task<ResultDto> DocumentAsync(string code) => Task.FromResult(!int.TryParse(code, out int id)
         ? ResultDto.Fail("문서를 찾을 수 없습니다.")

@@ -226,7 +226,7 @@ public class ApiAccountTests(AppFixture app)
     }
 
     [Fact]
-    public async Task ChangeEmailNeedsThePasswordRefusesATakenEmailAndLogsInWithTheNewOne()
+    public async Task ChangeEmailNeedsThePasswordRefusesATakenEmailAndChangesTheMembersEmail()
     {
         var member = await MemberAsync();
         var other = await MemberAsync();
@@ -239,10 +239,13 @@ public class ApiAccountTests(AppFixture app)
         Assert.Equal(HttpStatusCode.OK, (await member.Client.PostAsJsonAsync("/api/account/change-email",
             new { email, password = Password })).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await LoginAsync(member.Client, email, Password)).StatusCode);
+        Assert.StartsWith("이메일이 변경되었습니다", await AppFixture.MailToAsync(email));
+        using var context = belmerel.Data.ContextFactory.Create;
+        Assert.Equal(email, context.Member.Find(member.Id)!.Email);
     }
 
     [Fact]
-    public async Task ChangePasswordLogsInWithTheNewPassword()
+    public async Task ChangePasswordSendsTheNoticeAndLogsInWithTheNewPassword()
     {
         var member = await MemberAsync();
 
@@ -250,16 +253,22 @@ public class ApiAccountTests(AppFixture app)
             new { currentPassword = Password, newPassword = "Chang3d!" });
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.StartsWith("비밀번호가 변경되었습니다", await AppFixture.MailToAsync(member.Email));
         Assert.Equal(HttpStatusCode.BadRequest, (await LoginAsync(member.Client, member.Email, Password)).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await LoginAsync(member.Client, member.Email, "Chang3d!")).StatusCode);
     }
 
     [Fact]
-    public async Task WithdrawnAccountCannotLogIn()
+    public async Task WithdrawnAccountIsMarkedMailedAndCannotLogIn()
     {
         var member = await MemberAsync();
 
         Assert.Equal(HttpStatusCode.OK, (await member.Client.PostAsync("/api/account/withdraw", null)).StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await LoginAsync(member.Client, member.Email, Password)).StatusCode);
+        Assert.StartsWith("회원탈퇴 안내", await AppFixture.MailToAsync(member.Email));
+        using var context = belmerel.Data.ContextFactory.Create;
+        var withdrawn = context.Member.Find(member.Id)!;
+        Assert.True(withdrawn.IsWithdraw);
+        Assert.NotNull(withdrawn.DeletedAt);
     }
 }

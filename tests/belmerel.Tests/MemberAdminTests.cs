@@ -124,6 +124,27 @@ public class MemberAdminTests(AppFixture app)
     }
 
     [Fact]
+    public async Task AMemberMadeChangedAndDeletedHereKeepsItsApiLoginInStep()
+    {
+        var client = await app.SignedInAsync();
+        var member = await CreateMemberAsync(client, new() { ["Password"] = "Passw0rd!", ["IsEmailVerified"] = "true" });
+        Task<HttpResponseMessage> Login(string email, string password) => client.PostAsJsonAsync("/api/auth/login", new { email, password });
+        Assert.Equal(HttpStatusCode.OK, (await Login(member.Email, "Passw0rd!")).StatusCode);
+
+        var email = Unique("new") + "@member.test";
+        await PostAsync(client, "/Member/List/Update", new()
+        {
+            ["ID"] = member.ID.ToString(), ["Email"] = email, ["Name"] = member.Name, ["Password"] = "Chang3d!", ["IsEmailVerified"] = "true",
+        });
+        Assert.Equal(HttpStatusCode.BadRequest, (await Login(member.Email, "Passw0rd!")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await Login(email, "Chang3d!")).StatusCode);
+
+        await client.GetAsync($"/Member/List/{member.ID}/Delete");
+        var again = await client.PostAsJsonAsync("/api/auth/register", new { email, nickname = Unique("n"), password = "Passw0rd!", agree = true });
+        Assert.Equal(HttpStatusCode.OK, again.StatusCode);
+    }
+
+    [Fact]
     public async Task ApproveSavesTheMembersSettings()
     {
         var client = await app.SignedInAsync();

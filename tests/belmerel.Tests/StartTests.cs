@@ -16,11 +16,13 @@ public class StartTests(AppFixture app)
     }
 
     [Fact]
-    public async Task ConfigsAnswerTheSeededSettings()
+    public async Task ConfigsAnswerTheSeededSettingsWithoutTheSecrets()
     {
         var json = JsonDocument.Parse(await app.Anonymous().GetStringAsync("/api/system/configs")).RootElement;
 
         Assert.Equal(200, json.GetProperty("head").GetProperty("code").GetInt32());
-        Assert.Equal("2525", json.GetProperty("body").GetProperty("smtp:Port").GetString());
+        var keys = json.GetProperty("body").EnumerateObject().Select(config => config.Name).ToList();
+        Assert.Contains("site:name", keys);
+        Assert.DoesNotContain(keys, key => key.StartsWith("jwt:") || key.StartsWith("smtp:"));
     }
 }

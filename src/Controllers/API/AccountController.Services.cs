@@ -4,6 +4,6 @@ using Microsoft.AspNetCore.Identity;
 namespace belmerel.Controllers.API;
 
 public partial class AccountController(UserManager<IUser> userManager, IHttpContextAccessor contextAccessor,
-    Repository.IMemberRepository memberRepository)
+    Repository.IMemberRepository memberRepository, Services.IMailService mailService)
 {
 }

@@ -79,6 +79,11 @@ public partial class AccountController : ControllerBase {
         if (!results.Succeeded)
             return BadRequest(ResultDto.Fail("이메일을 변경에 실패하였습니다."));
 
+        var member = Program.database.Member.Find(int.Parse(actor.Id))!;
+        member.Email = request.email;
+        Program.database.SaveChanges();
+        await mailService.SendChangedEmailAsync(member);
+
         return Ok(ResultDto.Success(new { }));
     }
 
@@ -104,6 +109,8 @@ public partial class AccountController : ControllerBase {
         if (!results.Succeeded)
             return BadRequest(ResultDto.Fail("비밀번호를 변경에 실패하였습니다."));
 
+        await mailService.SendChangedPasswordEmailAsync(Program.database.Member.Find(int.Parse(actor.Id))!);
+
         return Ok(ResultDto.Success(new { }));
     }
     
@@ -115,6 +122,12 @@ public partial class AccountController : ControllerBase {
 
         var result = await userManager.DeleteAsync(user);
         if (!result.Succeeded) return BadRequest(ResultDto.Fail("회원 탈퇴에 실패하였습니다."));
+
+        var member = Program.database.Member.Find(int.Parse(user.Id))!;
+        member.IsWithdraw = true;
+        member.DeletedAt = DateTime.Now;
+        Program.database.SaveChanges();
+        await mailService.SendWithdrawEmailAsync(member);
 
         return Ok(ResultDto.Success(new { }));
     }

@@ -13,7 +13,7 @@ namespace belmerel.Controllers.Member;
 
 [Authorize]
 [Route("Member")]
-public class ListController : Controller
+public class ListController(UserManager<Models.Interfaces.IUser> userManager) : Controller
 {
     [HttpGet("List/Error")]
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
@@ -100,12 +100,20 @@ public class ListController : Controller
         request.FullName ??= string.Empty;
         request.FirstName ??= string.Empty;
         request.LastName ??= string.Empty;
+        string password = request.Password;
         request.Password = string.IsNullOrEmpty(request.Password) ? string.Empty : new PasswordHasher<object>().HashPassword(request, request.Password);
         request.Photo = photoPath;
         request.Icon = iconPath;
 
         context.Member.Add(request);
         await context.SaveChangesAsync();
+        var result = await UserAsync(request, password);
+        if (!result.Succeeded)
+        {
+            context.Member.Remove(request);
+            await context.SaveChangesAsync();
+            return BadRequest(new { code = 400, message = Describe(result) });
+        }
 
         return Ok(new
         {
@@ -161,6 +169,8 @@ public class ListController : Controller
         member.IsDenied = request.IsDenied;
         member.IsAdmin = request.IsAdmin;
         member.UpdatedAt = DateTime.Now;
+        var result = await UserAsync(member, request.Password);
+        if (!result.Succeeded) return BadRequest(new { code = 400, message = Describe(result) });
 
         // A new file or the remove flag drops the stored one.
         if ((IsPhotoRemove || photoPath != null) && member.Photo != null) { await Remove(member.Photo); member.Photo = null; }
@@ -187,6 +197,7 @@ public class ListController : Controller
 
         context.Member.Remove(member);
         await context.SaveChangesAsync();
+        await DeleteUsersAsync(id);
 
         return Ok(new 
         {
@@ -201,6 +212,7 @@ public class ListController : Controller
         using var context = ContextFactory.Create;
         context.Member.RemoveRange(context.Member.Include(m => m.LoginLog).Include(m => m.EmailLog).Where(m => ids.Contains(m.ID)));
         await context.SaveChangesAsync();
+        await DeleteUsersAsync(ids);
 
         return Ok(new
         {
@@ -252,6 +264,33 @@ public class ListController : Controller
         if (await context.Member.AnyAsync(m => m.ID != request.ID && m.Email == request.Email)) return "이미 사용중인 이메일입니다.";
         if (await context.Member.AnyAsync(m => m.ID != request.ID && m.Name == request.Name)) return "이미 사용중인 닉네임입니다.";
         return null;
+    }
+
+    /// <summary>
+    /// Keeps the member's Identity user, of the same id, in step: e-mail and user name, name, e-mail
+    /// confirmed as the member's, and the password when one is given. Nothing is stored on a failure.
+    /// </summary>
+    private async Task<IdentityResult> UserAsync(Models.Account.Member member, string? password)
+    {
+        var user = await userManager.FindByIdAsync(member.ID.ToString());
+        bool exists = user != null;
+        user ??= new Models.Interfaces.IUser { Id = member.ID.ToString() };
+        user.UserName = user.Email = member.Email;
+        user.Name = member.Name;
+        user.EmailConfirmed = member.IsEmailVerified;
+        if (!exists)
+            return string.IsNullOrEmpty(password) ? await userManager.CreateAsync(user) : await userManager.CreateAsync(user, password);
+        return string.IsNullOrEmpty(password) ? await userManager.UpdateAsync(user)
+            : await userManager.ResetPasswordAsync(user, await userManager.GeneratePasswordResetTokenAsync(user), password);
+    }
+
+    private static string Describe(IdentityResult result) => string.Join(" ", result.Errors.Select(error => error.Description));
+
+    private async Task DeleteUsersAsync(params int[] ids)
+    {
+        foreach (int id in ids)
+            if (await userManager.FindByIdAsync(id.ToString()) is { } user)
+                await userManager.DeleteAsync(user);
     }
 
     /// <summary>
