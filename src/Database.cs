@@ -43,6 +43,8 @@ public class Database
     public SqliteDataReader DocumentSearch(HttpRequest request, int page, string order, string direction) =>
         Search("SELECT id,Title,Version,Content,CTime FROM document", KeywordFilter(request, "Title"), page, order, direction);
 
+    public long DocumentCount(HttpRequest request) => Count("document", KeywordFilter(request, "Title"));
+
     public SqliteDataReader FaqCategorySearch() =>
         Read("SELECT id,Name,CTime FROM category ORDER BY id");
 

@@ -30,11 +30,12 @@ public class AdminSiteTests(AppFixture app)
         client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2))));
 
     [Fact]
-    public async Task HomeShowsTheMenuPrivacyAndError()
+    public async Task HomeLinksAllAnswerAndPrivacyAndErrorShow()
     {
         var client = await app.SignedInAsync();
 
-        Assert.Contains($"href=\"{Menus.GetMenus()[0].Path}\"", await client.GetStringAsync("/"));
+        foreach (Match link in Regex.Matches(await client.GetStringAsync("/"), "href=\"(/[^\"]*)\""))
+            Assert.NotEqual((link.Value, NotFound), (link.Value, (await client.GetAsync(link.Groups[1].Value)).StatusCode));
         Assert.Contains("<h1>Privacy</h1>", await client.GetStringAsync("/Home/Privacy"));
         Assert.Contains("Request ID", await client.GetStringAsync("/Home/Error"));
     }
@@ -121,6 +122,7 @@ public class AdminSiteTests(AppFixture app)
         Assert.Equal(OK, (await client.GetAsync("/Director/User")).StatusCode);
         var logins = await Users(async users => await users.GetLoginsAsync((await users.FindByNameAsync(email))!));
         Assert.Equal("External", Assert.Single(logins).LoginProvider);
+        Assert.Equal(email, await Users(async users => (await users.FindByNameAsync(email))!.Email));
         var again = app.Anonymous();
         Assert.Equal("/", (await ExternalCallbackAsync(again)).Headers.Location!.OriginalString);
         Assert.Equal(OK, (await again.GetAsync("/Director/User")).StatusCode);

@@ -106,6 +106,28 @@ public class PageAdminTests(AppFixture app)
     }
 
     [Fact]
+    public async Task AFileThatIsNoImageIsRefusedAndChangesNothing()
+    {
+        var client = await app.SignedInAsync();
+        var position = Position();
+        await Banner(client, "Create", true, position, ("Subject", "kept image"));
+        var item = Item("kept image")!;
+        MultipartFormDataContent Form(params (string, string)[] fields)
+        {
+            var form = new MultipartFormDataContent { { new ByteArrayContent([1, 2, 3]), "Image", "a.txt" }, { new StringContent($"{position}"), "PositionID" } };
+            foreach (var (name, value) in fields) form.Add(new StringContent(value), name);
+            return form;
+        }
+
+        var created = await client.PostAsync("/Page/Banner/Item/Create", Form(("Subject", "no image")));
+        var updated = await client.PostAsync("/Page/Banner/Item/Update", Form(("ID", $"{item.ID}"), ("Subject", "kept image")));
+
+        Assert.Equal((BadRequest, BadRequest), (created.StatusCode, updated.StatusCode));
+        Assert.Null(Item("no image"));
+        Assert.Equal(item.Image, Item("kept image")!.Image);
+    }
+
+    [Fact]
     public async Task UpdateReplacesOrRemovesTheImageAndPublishes()
     {
         var client = await app.SignedInAsync();
@@ -155,15 +177,26 @@ public class PageAdminTests(AppFixture app)
         var client = await app.SignedInAsync();
         await Post(client, "/Page/Document/Create", ("Subject", "Terms"), ("Version", "1.0"), ("Content", "terms text"));
         Assert.Equal("/Page/Document", await Location(Post(client, "/Page/Document/Create", ("Subject", "Blank"), ("Version", ""), ("Content", ""))));
-        var id = IdOf(await client.GetStringAsync("/Page/Document"), "Terms");
+        var id = IdOf(await client.GetStringAsync("/Page/Document?keyword=Terms"), "Terms");
         Assert.Contains("terms text</textarea>", await client.GetStringAsync($"/Page/Document/{id}/Edit"));
 
         await Post(client, "/Page/Document/Update", ("ID", $"{id}"), ("Subject", "Terms2"), ("Version", "2.0"), ("Content", "new"));
-        Assert.Equal(id, IdOf(await client.GetStringAsync("/Page/Document"), "Terms2"));
+        Assert.Equal(id, IdOf(await client.GetStringAsync("/Page/Document?keyword=Terms"), "Terms2"));
 
         await client.GetAsync($"/Page/Document/{id}/Delete");
-        Assert.DoesNotContain("Terms2", await client.GetStringAsync("/Page/Document"));
+        Assert.DoesNotContain("Terms2", await client.GetStringAsync("/Page/Document?keyword=Terms"));
         Assert.Equal("/Page/Document/Error", await Location(client.GetAsync($"/Page/Document/{id}/Edit")));
+    }
+
+    [Fact]
+    public async Task DocumentsArePaged()
+    {
+        var client = await app.SignedInAsync();
+        for (var i = 1; i <= 11; i++)
+            await Post(client, "/Page/Document/Create", ("Subject", $"doc{i}"), ("Version", "1"), ("Content", ""));
+        var total = int.Parse(Regex.Match(await client.GetStringAsync("/Page/Document"), @"Page 1 of (\d+)").Groups[1].Value);
+
+        Assert.Contains("<td>doc11</td>", await client.GetStringAsync($"/Page/Document?page={total}"));
     }
 
     [Fact]
@@ -208,6 +241,7 @@ public class PageAdminTests(AppFixture app)
             await Post(client, "/Page/Popup/Create", ("Subject", $"popup{i}"), ("Content", ""));
         var total = int.Parse(Regex.Match(await client.GetStringAsync("/Page/Popup"), @"Page 1 of (\d+)").Groups[1].Value);
         var id = IdOf(await client.GetStringAsync($"/Page/Popup?page={total}"), "popup12");
+        Assert.Contains("keyword=popup1\"", await client.GetStringAsync("/Page/Popup?keyword=popup1"));
 
         await Post(client, "/Page/Popup/Update", ("ID", $"{id}"), ("Subject", "popup12b"), ("Content", "hello"));
         Assert.Contains("hello</textarea>", await client.GetStringAsync($"/Page/Popup/{id}/Edit"));

@@ -17,11 +17,9 @@ namespace belmerel.Controllers.Page {
         }
 
         [HttpGet( "Document" )]
-        public IActionResult Index() {
+        public IActionResult Index([FromQuery] int page = 1) {
             Database database = new Database( HttpContext, false );
-            // Always asks for page 1 sorted by id ascending, so only the first page of documents
-            // is listed.
-            using var reader = database.DocumentSearch( HttpContext.Request, 1, "id", "asc" );
+            using var reader = database.DocumentSearch( HttpContext.Request, page, "id", "asc" );
             List<Document> rows = new List<Document>();
             while ( reader.Read() ) {
                 Document row = new Document();
@@ -35,6 +33,8 @@ namespace belmerel.Controllers.Page {
                 row.CreatedAt = reader.GetDateTime( 4 );
                 rows.Add( row );
             }
+            ViewBag.page = page;
+            ViewBag.total_page = Math.Max( ( (int)database.DocumentCount( HttpContext.Request ) + 9 ) / 10, 1 );
             return View( "Document", rows );
         }
 

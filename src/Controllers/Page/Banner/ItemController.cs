@@ -90,6 +90,7 @@ public class BannerItemController : Controller
                             await using Stream fs = Image.OpenReadStream();
                             await service.FileUpload(fs, folder, convertType);
                         }));
+            if (!result.Success) return BadRequest(new { code = 400, message = result.Message });
             request.Image = result.Path;
         }
         using (var context = Data.ContextFactory.Create)
@@ -172,6 +173,7 @@ public class BannerItemController : Controller
                             await using Stream fs = Image.OpenReadStream();
                             await service.FileUpload(fs, folder, convertType);
                         }));
+            if (!result.Success) return BadRequest(new { code = 400, message = result.Message });
             request.Image = result.Path;
         }
 

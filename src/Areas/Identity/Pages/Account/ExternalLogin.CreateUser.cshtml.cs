@@ -4,6 +4,6 @@ namespace belmerel.Areas.Identity.Pages.Account
 {
     public partial class ExternalLoginModel
     {
-        private IUser CreateUser() => new();
+        private IUser CreateUser() => new() { Email = Input.Email };
     }
 }
