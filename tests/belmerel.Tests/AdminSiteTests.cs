@@ -261,4 +261,15 @@ public class AdminSiteTests(AppFixture app)
         Assert.Equal(InternalServerError, failed.StatusCode);
         Assert.Equal(OK, saved.StatusCode);
     }
+
+    [Fact]
+    public async Task SavingWithEveryKeepUntickedRemovesEveryGroup()
+    {
+        var client = await app.SignedInAsync();
+        await Post(client, "/BBS/Board/Group", ("request.index", "0"), ("request.index", "1"), ("request[0].Code", "a"), ("request[0].Name", "A"),
+            ("request[1].Code", "b"), ("request[1].Name", "B"));
+
+        Assert.Equal(OK, (await AppFixture.PostUntickedAsync(client, "/BBS/Board/Group")).StatusCode);
+        Assert.Empty(belmerel.Data.ContextFactory.Create.BoardGroup);
+    }
 }

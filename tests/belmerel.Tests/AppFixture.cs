@@ -46,6 +46,14 @@ public class AppFixture : WebApplicationFactory<Program>
         return await client.PostAsync(url, new FormUrlEncodedContent(fields));
     }
 
+    /// <summary>Posts the page's form as a browser does with every checkbox unticked.</summary>
+    public static async Task<HttpResponseMessage> PostUntickedAsync(HttpClient client, string url)
+    {
+        var fields = Regex.Matches(await client.GetStringAsync(url), "<input (?![^>]*type=\"checkbox\")[^>]*?name=\"([^\"]+)\"[^>]*?value=\"([^\"]*)\"")
+            .Select(match => KeyValuePair.Create(WebUtility.HtmlDecode(match.Groups[1].Value), WebUtility.HtmlDecode(match.Groups[2].Value)));
+        return await client.PostAsync(url, new FormUrlEncodedContent(fields));
+    }
+
     /// <summary>The newest mail to the address that arrived at the SMTP stand-in, decoded.</summary>
     public static async Task<string> MailToAsync(string address)
     {

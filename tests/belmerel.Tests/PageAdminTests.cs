@@ -68,6 +68,17 @@ public class PageAdminTests(AppFixture app)
     }
 
     [Fact]
+    public async Task SavingWithEveryKeepUntickedRemovesEveryPosition()
+    {
+        var client = await app.SignedInAsync();
+        Position();
+        Position();
+
+        Assert.Equal(OK, (await AppFixture.PostUntickedAsync(client, "/Page/Banner")).StatusCode);
+        Assert.Empty(ContextFactory.Create.BannerPosition);
+    }
+
+    [Fact]
     public async Task ItemsAreListedTenAPageForTheirPosition()
     {
         var client = await app.SignedInAsync();
