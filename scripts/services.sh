@@ -43,10 +43,16 @@ if [ "$(redis-cli -h 127.0.0.1 ping 2>/dev/null)" != "PONG" ]; then
   [ "$(redis-cli -h 127.0.0.1 ping 2>/dev/null)" = "PONG" ] || { echo "redis did not start" >&2; exit 1; }
 fi
 
-# SMTP stand-in
+# SMTP stand-in; one that another checkout started is stopped, since its mail and certificate are
+# that checkout's
 smtp_up() { (exec 3<>"/dev/tcp/127.0.0.1/$SMTP_PORT") 2>/dev/null; }
+if smtp_up && ! kill -0 "$(cat stubs/smtp/server.pid 2>/dev/null)" 2>/dev/null; then
+  pkill -f "node stubs/smtp/server.js" || true
+  for _ in $(seq 50); do smtp_up || break; sleep 0.2; done
+fi
 if ! smtp_up; then
   SMTP_PORT="$SMTP_PORT" setsid nohup node stubs/smtp/server.js > stubs/smtp/server.log 2>&1 < /dev/null &
+  echo $! > stubs/smtp/server.pid
   for _ in $(seq 50); do smtp_up && break; sleep 0.2; done
   smtp_up || { echo "SMTP stand-in did not start:" >&2; cat stubs/smtp/server.log >&2; exit 1; }
 fi
