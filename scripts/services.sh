@@ -8,9 +8,10 @@ SMTP_PORT="${SMTP_PORT:-2525}"
 CA_FILE=/usr/local/share/ca-certificates/belmerel-smtp-localhost.crt
 
 # Debian packages
-if ! command -v redis-server >/dev/null || ! command -v openssl >/dev/null || ! command -v update-ca-certificates >/dev/null; then
+if ! command -v redis-server >/dev/null || ! command -v openssl >/dev/null || ! command -v update-ca-certificates >/dev/null \
+  || ! command -v ss >/dev/null; then
   apt-get update
-  DEBIAN_FRONTEND=noninteractive apt-get install -y redis-server openssl ca-certificates
+  DEBIAN_FRONTEND=noninteractive apt-get install -y redis-server openssl ca-certificates iproute2
 fi
 command -v node >/dev/null || { echo "node (>= 20) is required" >&2; exit 1; }
 
@@ -43,11 +44,13 @@ if [ "$(redis-cli -h 127.0.0.1 ping 2>/dev/null)" != "PONG" ]; then
   [ "$(redis-cli -h 127.0.0.1 ping 2>/dev/null)" = "PONG" ] || { echo "redis did not start" >&2; exit 1; }
 fi
 
-# SMTP stand-in; one that another checkout started is stopped, since its mail and certificate are
-# that checkout's
+# SMTP stand-in; the process that another checkout started on this port is stopped by its id, since
+# its mail and certificate are that checkout's
 smtp_up() { (exec 3<>"/dev/tcp/127.0.0.1/$SMTP_PORT") 2>/dev/null; }
 if smtp_up && ! kill -0 "$(cat stubs/smtp/server.pid 2>/dev/null)" 2>/dev/null; then
-  pkill -f "node stubs/smtp/server.js" || true
+  for pid in $(ss -Hltnp "sport = :$SMTP_PORT" | grep -o 'pid=[0-9]*' | cut -d= -f2 | sort -u); do
+    kill "$pid" || true
+  done
   for _ in $(seq 50); do smtp_up || break; sleep 0.2; done
 fi
 if ! smtp_up; then
