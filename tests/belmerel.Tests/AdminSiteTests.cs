@@ -174,10 +174,12 @@ public class AdminSiteTests(AppFixture app)
         var id = (await UserAsync(email)).Id;
 
         var refused = await Post(client, "/Director/User", ("ID", id), ("User", id), ("Roles", "Admin"));
+        var otherCase = await Post(client, "/Director/User", ("ID", id), ("User", id), ("Roles", "aDMIN"));
         await Users(async users => await users.AddToRoleAsync((await users.FindByEmailAsync(actorEmail))!, "Admin"));
         var granted = await Post(client, "/Director/User", ("ID", id), ("User", id), ("Roles", "Admin"));
+        var stripped = await Post(await app.SignedInAsync(), "/Director/User", ("ID", id), ("User", id));
 
-        Assert.Equal(BadRequest, refused.StatusCode);
+        Assert.Equal((BadRequest, BadRequest, BadRequest), (refused.StatusCode, otherCase.StatusCode, stripped.StatusCode));
         Assert.Equal(OK, granted.StatusCode);
         Assert.True(await Users(async users => await users.IsInRoleAsync((await users.FindByIdAsync(id))!, "Admin")));
     }

@@ -43,12 +43,16 @@ public partial class UserController : Controller {
         if (actor == null)
             return NotFound(Response.Error("해당 사용자를 찾을수 없습니다."));
 
-        if (!await userManager.IsInRoleAsync(actor, "Admin") && request.Roles != null && request.Roles.Contains("Admin"))
+        var actorIsAdmin = await userManager.IsInRoleAsync(actor, "Admin");
+        if (!actorIsAdmin && request.Roles != null && request.Roles.Contains("Admin", StringComparer.OrdinalIgnoreCase))
             return BadRequest(Response.Error("해당 사용자가 역활을 변경할 권한이 없습니다."));
 
         var user = await userManager.FindByIdAsync(request.User);
         if (user == null)
             return NotFound(Response.Error("사용자를 찾을수 없습니다."));
+
+        if (!actorIsAdmin && await userManager.IsInRoleAsync(user, "Admin"))
+            return BadRequest(Response.Error("해당 사용자가 역활을 변경할 권한이 없습니다."));
 
         var roles = await userManager.GetRolesAsync(user);
 
