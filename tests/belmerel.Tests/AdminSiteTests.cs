@@ -224,6 +224,7 @@ public class AdminSiteTests(AppFixture app)
         var email = Email("attach");
         var client = await app.SignedInAsync(email);
         var id = (await UserAsync(email)).Id;
+        await Users(async users => await users.AddClaimAsync((await users.FindByIdAsync(id))!, new("nickname", "kept")));
 
         await Post(client, "/Director", ("UserID", id), ("Permissions", Permission(1)), ("Permissions", Permission(2)));
         var saved = await Post(client, "/Director", ("UserID", id), ("Permissions", Permission(3)));
@@ -233,7 +234,7 @@ public class AdminSiteTests(AppFixture app)
         Assert.Equal(BadRequest, missing.StatusCode);
         Assert.Contains($"value=\"{Permission(3)}\" checked", await client.GetStringAsync($"/Director/Attach?userID={id}"));
         var claims = await Users(async users => await users.GetClaimsAsync((await users.FindByIdAsync(id))!));
-        Assert.Equal([Permission(3)], claims.Select(claim => claim.Value));
+        Assert.Equal(["kept", Permission(3)], claims.Select(claim => claim.Value));
     }
 
     [Fact]

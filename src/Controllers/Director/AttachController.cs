@@ -42,7 +42,8 @@ public partial class AttachController : Controller {
         if (request.Permissions == null)
             return BadRequest(Response.Error("부여하고자 하는 권한을 찾을 수 없습니다."));
 
-        var claims = await userManager.GetClaimsAsync(user);
+        var claims = (await userManager.GetClaimsAsync(user))
+            .Where(claim => claim.Type == DatabaseHelper.USER_PERMISSION_CLAIM);
 
         var results = await userManager.RemoveClaimsAsync(user, claims);
         if (results.Errors.Any())
