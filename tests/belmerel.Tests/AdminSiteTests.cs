@@ -257,11 +257,14 @@ public class AdminSiteTests(AppFixture app)
     public async Task AFailedGroupSaveDoesNotBreakTheNextOne()
     {
         var client = await app.SignedInAsync();
+        await Post(client, "/BBS/Board/Group", ("request.index", "0"), ("request[0].Order", "1"), ("request[0].Code", "before"), ("request[0].Name", "Before"));
 
         var failed = await Post(client, "/BBS/Board/Group", ("request.index", "0"), ("request[0].Order", "1"), ("request[0].Code", "empty"));
+        var kept = belmerel.Data.ContextFactory.Create.BoardGroup.Select(group => group.Code).ToList();
         var saved = await Post(client, "/BBS/Board/Group", ("request.index", "0"), ("request[0].Order", "1"), ("request[0].Code", "kept"), ("request[0].Name", "Kept"));
 
         Assert.Equal(InternalServerError, failed.StatusCode);
+        Assert.Equal(["before"], kept);
         Assert.Equal(OK, saved.StatusCode);
     }
 

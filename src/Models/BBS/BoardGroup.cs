@@ -13,7 +13,7 @@ namespace belmerel.Models.BBS;
 /// <para>게시판 분류</para>
 /// </summary>
 [Table("BoardGroup")]
-[Index(nameof(Code), Name = "IX_BoardGroup_Code")]
+[Index(nameof(Code), Name = "IX_BoardGroup_Code", IsUnique = true)]
 [Index(nameof(Name), Name = "IX_BoardGroup_Name")]
 [Index(nameof(Order), Name = "IX_BoardGroup_Order")]
 [Index(nameof(Boards), Name = "IX_BoardGroup_Boards")]

@@ -30,6 +30,7 @@ public class GroupController : Controller {
 
     [HttpPost("Group")]
     public async Task<IActionResult> Save([FromForm]List<BoardGroup> request) {
+        using var transaction = Program.database.Database.BeginTransaction();
         Program.database.BoardGroup.ExecuteDelete();
 
         foreach (var group in request) {
@@ -42,6 +43,7 @@ public class GroupController : Controller {
         }
 
         Program.database.SaveChanges();
+        transaction.Commit();
 
         return new JsonResult(new { 
             success = true
