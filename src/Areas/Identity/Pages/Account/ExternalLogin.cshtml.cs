@@ -136,8 +136,6 @@ namespace belmerel.Areas.Identity.Pages.Account
                     result = await _userManager.AddLoginAsync(user, info);
                     if (result.Succeeded)
                     {
-                        await _signInManager.SignInAsync(user, isPersistent: false, info.LoginProvider);
-
                         var userId = await _userManager.GetUserIdAsync(user);
                         var code = await _userManager.GenerateEmailConfirmationTokenAsync(user);
                         // Base64Url keeps the token's characters intact in the query string.
@@ -156,7 +154,9 @@ namespace belmerel.Areas.Identity.Pages.Account
                         {
                             return RedirectToPage("./RegisterConfirmation", new { Email = Input.Email });
                         }
-                
+
+                        await _signInManager.SignInAsync(user, isPersistent: false, info.LoginProvider);
+
                         // Login stats are saved only on the path that needs no confirmation.
                         user.LastLoginDate = DateTime.UtcNow;
                         user.LoginCount++;
