@@ -46,6 +46,9 @@ public class AppFixture : WebApplicationFactory<Program>
         return await client.PostAsync(url, new FormUrlEncodedContent(fields));
     }
 
+    /// <summary>Posts a delete button's form, with the anti-forgery token of the signed-in client.</summary>
+    public static Task<HttpResponseMessage> DeleteAsync(HttpClient client, string url) => PostFormAsync(client, url, new(), "/");
+
     /// <summary>Posts the page's form as a browser does with every checkbox unticked.</summary>
     public static async Task<HttpResponseMessage> PostUntickedAsync(HttpClient client, string url)
     {

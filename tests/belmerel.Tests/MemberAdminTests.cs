@@ -115,8 +115,8 @@ public class MemberAdminTests(AppFixture app)
         using var context = ContextFactory.Create;
         var member = await context.Member.SingleAsync(m => m.Email == email);
 
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/Member/List/{member.ID}/Delete")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/Member/List/{member.ID}/Delete")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await AppFixture.DeleteAsync(client, $"/Member/List/{member.ID}/Delete")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await AppFixture.DeleteAsync(client, $"/Member/List/{member.ID}/Delete")).StatusCode);
         await client.PostAsync("/Member/List/Delete", Ids(batch.Select(m => m.ID)));
 
         Assert.False(await context.Member.AnyAsync(m => m.ID == member.ID || m.ID == batch[0].ID || m.ID == batch[1].ID));
@@ -139,7 +139,7 @@ public class MemberAdminTests(AppFixture app)
         Assert.Equal(HttpStatusCode.BadRequest, (await Login(member.Email, "Passw0rd!")).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await Login(email, "Chang3d!")).StatusCode);
 
-        await client.GetAsync($"/Member/List/{member.ID}/Delete");
+        await AppFixture.DeleteAsync(client, $"/Member/List/{member.ID}/Delete");
         var again = await client.PostAsJsonAsync("/api/auth/register", new { email, nickname = Unique("n"), password = "Passw0rd!", agree = true });
         Assert.Equal(HttpStatusCode.OK, again.StatusCode);
     }
@@ -178,7 +178,7 @@ public class MemberAdminTests(AppFixture app)
         Assert.Null((await context.MemberGrade.AsNoTracking().SingleAsync(g => g.Id == grade.Id)).Icon);
 
         var member = await CreateMemberAsync(client, new() { ["GradeID"] = grade.Id.ToString() });
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/Member/Grade/{grade.Id}/Delete")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await AppFixture.DeleteAsync(client, $"/Member/Grade/{grade.Id}/Delete")).StatusCode);
         Assert.False(await context.MemberGrade.AnyAsync(g => g.Id == grade.Id));
         Assert.Null((await context.Member.AsNoTracking().SingleAsync(m => m.ID == member.ID)).GradeID);
     }
@@ -195,8 +195,8 @@ public class MemberAdminTests(AppFixture app)
         Assert.DoesNotContain(second, page);
         using var context = ContextFactory.Create;
         var ids = await context.EmailLog.Where(log => log.ToAddress == first || log.ToAddress == second).Select(log => log.ID).ToListAsync();
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/Member/Log/Email/{ids[0]}/Delete")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/Member/Log/Email/{ids[0]}/Delete")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await AppFixture.DeleteAsync(client, $"/Member/Log/Email/{ids[0]}/Delete")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await AppFixture.DeleteAsync(client, $"/Member/Log/Email/{ids[0]}/Delete")).StatusCode);
         await client.PostAsync("/Member/Log/Email/Delete", Ids(ids[1]));
         Assert.False(await context.EmailLog.AnyAsync(log => ids.Contains(log.ID)));
     }
@@ -220,7 +220,8 @@ public class MemberAdminTests(AppFixture app)
         Assert.Contains("iOS 17.0", view);
         Assert.Contains("iPhone", view);
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/Member/Log/Login/{logs[1].ID}")).StatusCode);
-        await client.GetAsync($"/Member/Log/Login/{logs[0].ID}/Delete");
+        Assert.Equal(HttpStatusCode.MethodNotAllowed, (await client.GetAsync($"/Member/Log/Login/{logs[0].ID}/Delete")).StatusCode);
+        await AppFixture.DeleteAsync(client, $"/Member/Log/Login/{logs[0].ID}/Delete");
         await client.PostAsync("/Member/Log/Login/Delete", Ids(logs[1].ID));
         Assert.False(await context.LoginLog.AnyAsync(log => log.Account!.EndsWith(email)));
     }
@@ -240,7 +241,7 @@ public class MemberAdminTests(AppFixture app)
         var page = await client.GetStringAsync($"/Member/Log/Name?search=1&keyword={before}&perPage=2&page=2");
         Assert.Contains(">one<", page);
         Assert.DoesNotContain(">three<", page);
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/Member/Log/Name/{logs[0].ID}/Delete")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await AppFixture.DeleteAsync(client, $"/Member/Log/Name/{logs[0].ID}/Delete")).StatusCode);
         await client.PostAsync("/Member/Log/Name/Delete", Ids(logs.Skip(1).Select(log => log.ID)));
         Assert.False(await context.NameChangeLog.AsNoTracking().AnyAsync(log => log.BeforeName == before));
     }

@@ -173,7 +173,7 @@ public class PageAdminTests(AppFixture app)
 
         Assert.Equal(1, await Broadcasts(async () =>
         {
-            await client.GetAsync($"/Page/Banner/Item/{Item("del1")!.ID}/Delete");
+            await AppFixture.DeleteAsync(client, $"/Page/Banner/Item/{Item("del1")!.ID}/Delete");
             await Post(client, "/Page/Banner/Item/Delete", ("ids", $"{Item("del2")!.ID}"), ("ids", $"{Item("del3")!.ID}"));
         }));
         Assert.Equal((null, null, null), (Item("del1"), Item("del2"), Item("del3")));
@@ -194,7 +194,10 @@ public class PageAdminTests(AppFixture app)
         await Post(client, "/Page/Document/Update", ("ID", $"{id}"), ("Subject", "Terms2"), ("Version", "2.0"), ("Content", "new"));
         Assert.Equal(id, IdOf(await client.GetStringAsync("/Page/Document?keyword=Terms"), "Terms2"));
 
-        await client.GetAsync($"/Page/Document/{id}/Delete");
+        Assert.Equal(MethodNotAllowed, (await client.GetAsync($"/Page/Document/{id}/Delete")).StatusCode);
+        Assert.Equal(BadRequest, (await Post(client, $"/Page/Document/{id}/Delete")).StatusCode);
+        Assert.Contains("Terms2", await client.GetStringAsync("/Page/Document?keyword=Terms"));
+        await AppFixture.DeleteAsync(client, $"/Page/Document/{id}/Delete");
         Assert.DoesNotContain("Terms2", await client.GetStringAsync("/Page/Document?keyword=Terms"));
         Assert.Equal("/Page/Document/Error", await Location(client.GetAsync($"/Page/Document/{id}/Edit")));
     }
@@ -238,7 +241,8 @@ public class PageAdminTests(AppFixture app)
         Assert.Equal("/Page/Faq/Item", await Location(Post(client, "/Page/Faq/Item/Update", ("ID", $"{first}"), ("CategoryID", $"{category}"), ("Question", "changed"))));
         Assert.Contains("value=\"changed\"", await client.GetStringAsync($"/Page/Faq/Item/{first}/Edit"));
 
-        await client.GetAsync($"/Page/Faq/Item/{first}/Delete");
+        Assert.Equal(MethodNotAllowed, (await client.GetAsync($"/Page/Faq/Item/{first}/Delete")).StatusCode);
+        await AppFixture.DeleteAsync(client, $"/Page/Faq/Item/{first}/Delete");
         await Post(client, "/Page/Faq/Item/Delete", ("ids", $"{first + 1}"), ("ids", $"{first + 2}"));
         Assert.Contains("Page 1 of 1", await client.GetStringAsync($"/Page/Faq/Item/{category}"));
         Assert.Equal("/Page/Faq/Item/Error", await Location(client.GetAsync($"/Page/Faq/Item/{first}/Edit")));
@@ -256,7 +260,8 @@ public class PageAdminTests(AppFixture app)
 
         await Post(client, "/Page/Popup/Update", ("ID", $"{id}"), ("Subject", "popup12b"), ("Content", "hello"));
         Assert.Contains("hello</textarea>", await client.GetStringAsync($"/Page/Popup/{id}/Edit"));
-        await client.GetAsync($"/Page/Popup/{id}/Delete");
+        Assert.Equal(MethodNotAllowed, (await client.GetAsync($"/Page/Popup/{id}/Delete")).StatusCode);
+        await AppFixture.DeleteAsync(client, $"/Page/Popup/{id}/Delete");
         await Post(client, "/Page/Popup/Delete", ("ids", $"{id - 1}"), ("ids", $"{id - 2}"));
 
         var all = string.Concat(await Task.WhenAll(Enumerable.Range(1, total).Select(p => client.GetStringAsync($"/Page/Popup?page={p}"))));

@@ -153,7 +153,8 @@ public class GradeController : Controller
         });
     }
 
-    [HttpGet("Grade/{id}/Delete")]
+    [HttpPost("Grade/{id}/Delete")]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> Delete(int id)
     {
         using var context = ContextFactory.Create;

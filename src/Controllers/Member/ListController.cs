@@ -187,7 +187,8 @@ public class ListController(UserManager<Models.Interfaces.IUser> userManager) : 
         });
     }
 
-    [HttpGet("List/{id}/Delete")]
+    [HttpPost("List/{id}/Delete")]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> Delete(int id)
     {
         using var context = ContextFactory.Create;

@@ -105,9 +105,10 @@ namespace belmerel.Controllers.Page {
         }
 
         /// <summary>
-        /// Deletion runs on a GET, so any request to this link removes the row without a form post.
+        /// Deletion takes a form post with the anti-forgery token, so following or prefetching a link removes nothing.
         /// </summary>
-        [HttpGet( "Document/{id}/Delete" )]
+        [HttpPost( "Document/{id}/Delete" )]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> Delete(int id) {
             Database database = new Database( HttpContext );
             using var conn = database.Connect();

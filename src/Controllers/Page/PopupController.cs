@@ -107,9 +107,10 @@ namespace belmerel.Controllers.Page {
         }
 
         /// <summary>
-        /// A GET removes the popup, so prefetching or following the link deletes it.
+        /// A post with the anti-forgery token removes the popup; prefetching or following a link does not.
         /// </summary>
-        [HttpGet( "Popup/{id}/Delete" )]
+        [HttpPost( "Popup/{id}/Delete" )]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> Delete(int id) {
             Database database = new Database( HttpContext );
             using var conn = database.Connect();

@@ -58,7 +58,8 @@ public class Emailontroller : Controller
         return View(await PaginatedList<Models.Log.EmailLog>.CreateAsync(query.OrderByDescending(log => log.ID), page, perPage));
     }
 
-    [HttpGet("Email/{id}/Delete")]
+    [HttpPost("Email/{id}/Delete")]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> Delete(int id)
     {
         var log = Program.database.EmailLog.FirstOrDefault(log => log.ID == id);

@@ -58,7 +58,8 @@ public partial class LoginController : Controller {
         return View();
     }
     
-    [HttpGet("Login/{id}/Delete")]
+    [HttpPost("Login/{id}/Delete")]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> Delete(int id) {
         var log = Program.database.LoginLog
             .FirstOrDefault(log => log.ID == id);

@@ -36,7 +36,8 @@ public class NameController : Controller {
         return View(await PaginatedList<NameChangeLog>.CreateAsync(query.OrderByDescending(log => log.ID), page, perPage));
     }
 
-    [HttpGet("Name/{id}/Delete")]
+    [HttpPost("Name/{id}/Delete")]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> Delete(int id) {
         var name = Program.database.NameChangeLog
             .FirstOrDefault(name => name.ID == id);

@@ -208,7 +208,8 @@ public class BannerItemController : Controller
     }
 
     //삭제
-    [HttpGet("Item/{id}/Delete")]
+    [HttpPost("Item/{id}/Delete")]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> Delete(int id)
     {
         using var context = Data.ContextFactory.Create;

@@ -139,9 +139,10 @@ namespace belmerel.Controllers.Page.Faq {
         }
 
         /// <summary>
-        /// A GET deletes the item, so following or prefetching the link removes it.
+        /// A post with the anti-forgery token deletes the item; following or prefetching a link does not.
         /// </summary>
-        [HttpGet( "Item/{id}/Delete" )]
+        [HttpPost( "Item/{id}/Delete" )]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> Delete(int id) {
             Database database = new Database( HttpContext );
             using var conn = database.Connect();
