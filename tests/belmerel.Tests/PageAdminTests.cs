@@ -98,16 +98,18 @@ public class PageAdminTests(AppFixture app)
     {
         var client = await app.SignedInAsync();
         var position = Position();
-        HttpResponseMessage created = null!, bare = null!, invalid = null!;
+        HttpResponseMessage created = null!, bare = null!, named = null!, invalid = null!;
 
-        Assert.Equal(2, await Broadcasts(async () =>
+        Assert.Equal(3, await Broadcasts(async () =>
         {
             created = await Banner(client, "Create", true, position, ("Subject", "with image"));
             bare = await Banner(client, "Create", false, position, ("Subject", "without image"));
+            named = await Banner(client, "Create", false, position, ("Subject", "named image"), ("Image", "/img/top.png"));
             invalid = await Banner(client, "Create", true, position, ("Subject", "bad"), ("Width", "0"));
         }));
 
-        Assert.Equal((OK, OK), (created.StatusCode, bare.StatusCode));
+        Assert.Equal((OK, OK, OK), (created.StatusCode, bare.StatusCode, named.StatusCode));
+        Assert.Equal("/img/top.png", Item("named image")!.Image);
         Assert.Matches(@"^/upload/BannerItem/\w+\.webp$", Item("with image")!.Image);
         Assert.Equal("image/webp", (await client.GetAsync(Item("with image")!.Image)).Content.Headers.ContentType!.MediaType);
         Assert.Null(Item("without image")!.Image);

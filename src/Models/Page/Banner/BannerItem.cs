@@ -40,10 +40,10 @@ namespace belmerel.Models.Page.Banner
         public string Subject { get; set; } = null!;
 
         /// <summary>
-        /// Matched against the whole stored path and case-sensitive, so "a.PNG" fails; query
+        /// The stored path must end in the extension, case-sensitive, so "a.PNG" fails; query
         /// strings after the extension also fail. Null skips the check.
         /// </summary>
-        [RegularExpression(@"\.(jpg|jpeg|png|gif)$", ErrorMessage = "이미지 파일은 jpg, jpeg, png, gif 형식이어야 합니다.")]
+        [RegularExpression(@".*\.(jpg|jpeg|png|gif)$", ErrorMessage = "이미지 파일은 jpg, jpeg, png, gif 형식이어야 합니다.")]
         [StringLength(1024)]
         [Comment("이미지")]
         [DisplayName("이미지")]
