@@ -12,7 +12,8 @@ public static class Networks
         var forwarded = context.Request.Headers["X-Forwarded-For"].FirstOrDefault();
         if (!string.IsNullOrWhiteSpace(forwarded))
             return forwarded.Split(',')[0].Trim();
-        return context.Connection.RemoteIpAddress?.MapToIPv4().ToString() ?? "Unknown";
+        var address = context.Connection.RemoteIpAddress;
+        return (address?.IsIPv4MappedToIPv6 == true ? address.MapToIPv4() : address)?.ToString() ?? "Unknown";
     }
 
     public static ClientDetails GetClientInfo(string? userAgent, string ip)

@@ -217,13 +217,13 @@ namespace belmerel.Models.Account
         /// <summary>회원가입 IP</summary>
         [DisplayName("회원가입 시 IP")]
         [Comment("회원가입 시 IP")]
-        [StringLength(15)]
+        [StringLength(45)]
         public string? SignupIP { get; set; }
 
         /// <summary>마지막 로그인 IP</summary>
         [DisplayName("마지막 로그인 IP")]
         [Comment("마지막 로그인 IP")]
-        [StringLength(15)]
+        [StringLength(45)]
         public string? LastLoginIp { get; set; }
 
         /// <summary>마지막 로그인 일시</summary>

@@ -53,10 +53,10 @@ namespace belmerel.Models.Log
         public string? Url { get; set; }
 
         /// <summary>
-        /// 15 characters fits dotted IPv4 only; an IPv6 address is too long and the save fails.
+        /// 45 characters fits any IPv4, IPv6 or IPv4-mapped IPv6 address.
         /// </summary>
         [Comment("IP Address")]
-        [StringLength(15)]
+        [StringLength(45)]
         public string? IpAddress { get; set; }
 
         [Comment("User Agent")]

@@ -47,7 +47,7 @@ public partial class LoginController : Controller {
         var user = await userManager.FindByIdAsync(log.MemberID.ToString());
         if (user == null) return NotFound();
 
-        var ip = Networks.GetRealIpAddress(HttpContext);
+        var ip = log.IpAddress ?? string.Empty;
 
         var result = Networks.GetClientInfo(log.UserAgent, ip);
 
