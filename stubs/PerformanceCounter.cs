@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace System.Diagnostics;
 
-public sealed class PerformanceCounter
+public sealed class PerformanceCounter : IDisposable
 {
     private readonly bool _isMemory;
     private (ulong Busy, ulong Total)? _last;
@@ -39,10 +39,11 @@ public sealed class PerformanceCounter
 
     private float ReadCpuPercent()
     {
+        // As with the real counter, the first sample has nothing to compare with and reads 0.
         if (_last is null)
         {
             _last = SampleCpu();
-            Thread.Sleep(100);
+            return 0f;
         }
         var now = SampleCpu();
         var prev = _last.Value;
@@ -52,6 +53,8 @@ public sealed class PerformanceCounter
         var busy = now.Busy - prev.Busy;
         return Math.Clamp(100f * busy / total, 0f, 100f);
     }
+
+    public void Dispose() { }
 
     private static (ulong Busy, ulong Total) SampleCpu()
     {

@@ -45,15 +45,17 @@ namespace belmerel.Controllers.System {
             ViewData["os_platform"] = global::System.Environment.OSVersion.Platform.ToString();
             
             // 内存信息
-            global::System.Diagnostics.PerformanceCounter mem = new global::System.Diagnostics.PerformanceCounter("Memory", "Available Bytes");
+            using global::System.Diagnostics.PerformanceCounter mem = new global::System.Diagnostics.PerformanceCounter("Memory", "Available Bytes");
             // Available bytes divided by 1048576 gives megabytes. PerformanceCounter categories
             // like this exist only on Windows.
             ViewData["mem_max"] = mem.NextValue() / ( 1024 * 1024 );
             
             // 处理器信息
-            global::System.Diagnostics.PerformanceCounter cpu = new global::System.Diagnostics.PerformanceCounter("Processor Information", "% Processor Time", "_Total");
-            // The first NextValue of a rate counter such as processor time usually returns 0,
-            // because it needs two samples.
+            using global::System.Diagnostics.PerformanceCounter cpu = new global::System.Diagnostics.PerformanceCounter("Processor Information", "% Processor Time", "_Total");
+            // The first NextValue of a rate counter such as processor time returns 0, because it
+            // needs two samples: the first is taken and the load read a second later.
+            cpu.NextValue();
+            global::System.Threading.Thread.Sleep(1000);
             dynamic fTemp = cpu.NextValue();
             // Picks an inline background colour by load band: under 15, 35, 65 and 80 percent,
             // then red for anything higher.
