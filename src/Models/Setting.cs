@@ -3,16 +3,16 @@ using Microsoft.Extensions.Configuration;
 namespace belmerel.Models
 {
     /// <summary>
-    /// Getter-only statics with no initializer shown here, so each stays null unless set by a
-    /// static constructor.
+    /// Each section of the program's configuration, bound on first use; an absent section reads
+    /// as empty settings.
     /// </summary>
     public static class Setting
     {
-        public static AppConfig AppConfig { get; }
-        public static ConnectionStrings ConnectionStrings { get; }
-        public static Redis Redis { get; }
-        public static Smtp Smtp { get; }
-        public static Jwt Jwt { get; }
+        public static AppConfig AppConfig { get; } = Program.Configuration.GetSection(nameof(AppConfig)).Get<AppConfig>() ?? new();
+        public static ConnectionStrings ConnectionStrings { get; } = Program.Configuration.GetSection(nameof(ConnectionStrings)).Get<ConnectionStrings>() ?? new();
+        public static Redis Redis { get; } = Program.Configuration.GetSection(nameof(Redis)).Get<Redis>() ?? new();
+        public static Smtp Smtp { get; } = Program.Configuration.GetSection(nameof(Smtp)).Get<Smtp>() ?? new();
+        public static Jwt Jwt { get; } = Program.Configuration.GetSection(nameof(Jwt)).Get<Jwt>() ?? new();
 
     }
 
