@@ -45,7 +45,6 @@ public class SetupService : ISetupService
     public async Task RefreshConfigAsync()
     {
         var updated = new ConfigRepository().GetAll();
-        Globals.Config.ConfigCache.Clear();
         Globals.Config.ConfigCache = updated;
         await LoadSetupAsync();
     }
