@@ -8,11 +8,14 @@ namespace belmerel.Models
     /// </summary>
     public static class Setting
     {
-        public static AppConfig AppConfig { get; } = Program.Configuration.GetSection(nameof(AppConfig)).Get<AppConfig>() ?? new();
-        public static ConnectionStrings ConnectionStrings { get; } = Program.Configuration.GetSection(nameof(ConnectionStrings)).Get<ConnectionStrings>() ?? new();
-        public static Redis Redis { get; } = Program.Configuration.GetSection(nameof(Redis)).Get<Redis>() ?? new();
-        public static Smtp Smtp { get; } = Program.Configuration.GetSection(nameof(Smtp)).Get<Smtp>() ?? new();
-        public static Jwt Jwt { get; } = Program.Configuration.GetSection(nameof(Jwt)).Get<Jwt>() ?? new();
+        public static AppConfig AppConfig { get; } = Section<AppConfig>();
+        public static ConnectionStrings ConnectionStrings { get; } = Section<ConnectionStrings>();
+        public static Redis Redis { get; } = Section<Redis>();
+        public static Smtp Smtp { get; } = Section<Smtp>();
+        public static Jwt Jwt { get; } = Section<Jwt>();
+
+        private static T Section<T>() where T : new() =>
+            Program.Configuration.GetSection(typeof(T).Name).Get<T>() ?? new();
 
     }
 
