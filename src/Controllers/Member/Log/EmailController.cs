@@ -13,7 +13,7 @@ namespace belmerel.Controllers.Member.Log;
 /// </summary>
 [Authorize]
 [Route("Member/Log")]
-public class Emailontroller : Controller
+public class EmailController : Controller
 {
     [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
     public IActionResult Error()
