@@ -74,12 +74,12 @@ namespace belmerel.Controllers.Page {
             var reader = await exec.ExecuteReaderAsync();
             // Only existence is checked; the view receives just the id and loads the record
             // itself.
-            bool flag = reader.HasRows;
+            bool found = reader.HasRows;
             reader.Dispose();
             conn.Close();
             conn.Dispose();
             // An unknown id redirects to Error instead of showing an empty editor.
-            if ( !flag )
+            if ( !found )
                 return RedirectToAction( "Error" );
             return View( "DocumentEdit", id );
         }

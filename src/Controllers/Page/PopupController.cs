@@ -79,11 +79,11 @@ namespace belmerel.Controllers.Page {
             exec.CommandText = "SELECT * FROM popup WHERE id = $id";
             exec.Parameters.Add( database.NewParam( "id", id.ToString() ) );
             var reader = await exec.ExecuteReaderAsync();
-            bool flag = reader.HasRows;
+            bool found = reader.HasRows;
             reader.Dispose();
             conn.Close();
             conn.Dispose();
-            if ( !flag )
+            if ( !found )
                 return RedirectToAction( "Error" );
             return View( "PopupEdit", id );
         }

@@ -107,11 +107,11 @@ namespace belmerel.Controllers.Page.Faq {
             exec.CommandText = "SELECT * FROM item WHERE id = $id";
             exec.Parameters.Add( database.NewParam( "id", id.ToString() ) );
             var reader = await exec.ExecuteReaderAsync();
-            bool flag = reader.HasRows;
+            bool found = reader.HasRows;
             reader.Dispose();
             conn.Close();
             conn.Dispose();
-            if ( !flag )
+            if ( !found )
                 return RedirectToAction( "Error" );
             return View( "FaqItemEdit", id );
         }
