@@ -34,7 +34,7 @@ namespace belmerel.Controllers.Page {
                 rows.Add( row );
             }
             ViewBag.page = page;
-            ViewBag.total_page = Math.Max( ( (int)database.DocumentCount( HttpContext.Request ) + 9 ) / 10, 1 );
+            ViewBag.total_page = Math.Max( ( (int)database.DocumentCount( HttpContext.Request ) + Database.PageSize - 1 ) / Database.PageSize, 1 );
             return View( "Document", rows );
         }
 

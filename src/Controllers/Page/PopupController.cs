@@ -41,7 +41,7 @@ namespace belmerel.Controllers.Page {
             pagePopup.rows = rows;
             var count = database.PopupCount( HttpContext.Request );
             // Ten rows per page, rounded up: 25 popups give (25+9)/10 = 3 pages.
-            int total_page = ( (int)count + 9 ) / 10;
+            int total_page = ( (int)count + Database.PageSize - 1 ) / Database.PageSize;
             // An empty table still reports one page so the pager has something to show.
             if ( total_page < 1 )
                 total_page = 1;

@@ -63,7 +63,7 @@ namespace belmerel.Controllers.Page.Faq {
                 result.categoryID = categoryID.Value;
             var count = database.FaqItemCount( HttpContext.Request );
             // Ten per page rounded up, minimum one page: 31 items give 4 pages.
-            int total_page = ( (int)count + 9 ) / 10;
+            int total_page = ( (int)count + Database.PageSize - 1 ) / Database.PageSize;
             if ( total_page < 1 )
                 total_page = 1;
             result.total_page = total_page;
