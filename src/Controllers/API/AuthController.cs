@@ -31,7 +31,7 @@ namespace belmerel.Controllers.API
 
             return response.head.Code switch
             {
-                400 => BadRequest(response),
+                HeadDto.Status400BadRequest => BadRequest(response),
                 _ => Ok(response),
             };
         }
@@ -46,7 +46,7 @@ namespace belmerel.Controllers.API
 
             return response.head.Code switch
             {
-                400 => BadRequest(response),
+                HeadDto.Status400BadRequest => BadRequest(response),
                 _ => Ok(response),
             };
         }
@@ -62,7 +62,7 @@ namespace belmerel.Controllers.API
 
             return response.head.Code switch
             {
-                400 => this.JsonResult(response),
+                HeadDto.Status400BadRequest => this.JsonResult(response),
                 _ => this.JsonResult(response)
             };
         }
@@ -77,7 +77,7 @@ namespace belmerel.Controllers.API
             var response = await tokenService.TokenRefreshAsync(HttpContext);
             return response.head.Code switch
             {
-                400 => this.JsonResult(response),
+                HeadDto.Status400BadRequest => this.JsonResult(response),
                 _ => this.JsonResult(response)
             };
         }
@@ -91,7 +91,7 @@ namespace belmerel.Controllers.API
             var response = await userService.VerifyEmailAsync(token);
             return response.head.Code switch
             {
-                400 => BadRequest(response),
+                HeadDto.Status400BadRequest => BadRequest(response),
                 _ => Ok(response),
             };
         }

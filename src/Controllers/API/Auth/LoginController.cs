@@ -24,7 +24,7 @@ namespace belmerel.Controllers.API.Auth
 
             return response.head.Code switch
             {
-                400 => BadRequest(response),
+                HeadDto.Status400BadRequest => BadRequest(response),
                 _ => Ok(response),
             };
         }

@@ -19,7 +19,7 @@ namespace belmerel.Controllers.API.Auth
 
             return response.head.Code switch
             {
-                400 => this.JsonResult(response),
+                HeadDto.Status400BadRequest => this.JsonResult(response),
                 _ => this.JsonResult(response)
             };
         }
@@ -34,7 +34,7 @@ namespace belmerel.Controllers.API.Auth
 
             return response.head.Code switch
             {
-                400 => this.JsonResult(response),
+                HeadDto.Status400BadRequest => this.JsonResult(response),
                 _ => this.JsonResult(response)
             };
         }

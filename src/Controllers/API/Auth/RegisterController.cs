@@ -23,7 +23,7 @@ namespace belmerel.Controllers.API.Auth
 
             return response.head.Code switch
             {
-                400 => BadRequest(response),
+                HeadDto.Status400BadRequest => BadRequest(response),
                 _ => Ok(response),
             };
         }
@@ -38,7 +38,7 @@ namespace belmerel.Controllers.API.Auth
 
             return response.head.Code switch
             {
-                400 => BadRequest(response),
+                HeadDto.Status400BadRequest => BadRequest(response),
                 _ => Ok(response),
             };
         }
