@@ -28,12 +28,12 @@ namespace belmerel.Controllers.System {
             
             // TickCount64 is milliseconds since system start; for example 90061000 ms gives 1 day,
             // 1 hour, 1 minute and 1 second.
-            global::System.TimeSpan fPasstime = global::System.TimeSpan.FromMilliseconds(global::System.Environment.TickCount64);
+            global::System.TimeSpan uptime = global::System.TimeSpan.FromMilliseconds(global::System.Environment.TickCount64);
             ViewData["passdays"] = string.Format("系统已运行 {0} 天，已启动 {1} 小时，已运行 {2} 分钟，已运行 {3} 秒",
-            fPasstime.Days,
-            fPasstime.Hours,
-            fPasstime.Minutes,
-            fPasstime.Seconds);
+            uptime.Days,
+            uptime.Hours,
+            uptime.Minutes,
+            uptime.Seconds);
             
             // Managed heap size in kilobytes, read without forcing a collection.
             ViewData["gc_memory"] = global::System.GC.GetTotalMemory(false) / 1024;
@@ -56,13 +56,13 @@ namespace belmerel.Controllers.System {
             // needs two samples: the first is taken and the load read a second later.
             cpu.NextValue();
             global::System.Threading.Thread.Sleep(1000);
-            dynamic fTemp = cpu.NextValue();
+            float cpuLoad = cpu.NextValue();
             // Picks an inline background colour by load band: under 15, 35, 65 and 80 percent,
             // then red for anything higher.
-            ViewData["cpu_current"] = (fTemp < 15) ? " style='background-color:#33CC66'" : ((fTemp < 35) ? " style='background-color:#99FF33'" : ((fTemp < 65) ? " style='background-color:#CCCC00'" : ( (fTemp < 80) ? " style='background-color:yellow'" : " style='background-color:red'")));
-            ViewData["cpu_used"] =(int)fTemp;
+            ViewData["cpu_current"] = (cpuLoad < 15) ? " style='background-color:#33CC66'" : ((cpuLoad < 35) ? " style='background-color:#99FF33'" : ((cpuLoad < 65) ? " style='background-color:#CCCC00'" : ( (cpuLoad < 80) ? " style='background-color:yellow'" : " style='background-color:red'")));
+            ViewData["cpu_used"] =(int)cpuLoad;
             // Idle is 100 minus used, clamped at 0 in case the counter reports more than 100.
-            ViewData["cpu_idle"] = global::System.Convert.ToInt32((100 - fTemp < 0) ? 0 : 100 - fTemp);
+            ViewData["cpu_idle"] = global::System.Convert.ToInt32((100 - cpuLoad < 0) ? 0 : 100 - cpuLoad);
             
             return View( "Server" );
         }
