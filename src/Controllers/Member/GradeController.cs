@@ -45,7 +45,6 @@ public class GradeController : Controller
     {
         if (Image != null)
         {
-            var result = new Core.Abstractions.Services.Storages.Result();
             var fileSettingSection = Program.Configuration.GetSection("Components:StorageServices:FileSettings");
             var fileSettings = fileSettingSection.Get<Core.Implements.Services.Storages.FileSettings>();
 
@@ -63,7 +62,7 @@ public class GradeController : Controller
                 (Constants.Program.IMAGE_WEBP_TYPE
                          , Constants.Program.IMAGE_WEBP_ENCODING);
 
-            result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+            var result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                         await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                         {
                             await using Stream fs = Image.OpenReadStream();
@@ -107,7 +106,6 @@ public class GradeController : Controller
         // own path.
         if (Image != null)
         {
-            var result = new Core.Abstractions.Services.Storages.Result();
             var fileSettingSection = Program.Configuration.GetSection("Components:StorageServices:FileSettings");
             var fileSettings = fileSettingSection.Get<Core.Implements.Services.Storages.FileSettings>();
 
@@ -122,7 +120,7 @@ public class GradeController : Controller
                 (Constants.Program.IMAGE_WEBP_TYPE
                          , Constants.Program.IMAGE_WEBP_ENCODING);
 
-            result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+            var result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                         await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                         {
                             await using Stream fs = Image.OpenReadStream();
@@ -136,12 +134,11 @@ public class GradeController : Controller
         // in the GradeIcon folder); a new image sent with it stays.
         if (IsImageRemove)
         {
-            var task = Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+            await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                 await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                 {
                     await service.FileDelete(Path: Path.Combine(Program.StoragePath, "GradeIcon", Path.GetFileName(icon)));
                 }));
-            await task;
             if (Image == null) grade.Icon = null;
         }
         await context.SaveChangesAsync();

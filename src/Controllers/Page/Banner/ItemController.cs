@@ -62,7 +62,6 @@ public class BannerItemController : Controller
         //Image
         if (Image != null)
         {
-            var result = new Core.Abstractions.Services.Storages.Result();
             var fileSettingSection = Program.Configuration.GetSection("Components:StorageServices:FileSettings");
             var fileSettings = fileSettingSection.Get<Core.Implements.Services.Storages.FileSettings>();
 
@@ -84,7 +83,7 @@ public class BannerItemController : Controller
 
             // The upload runs inside the storage service's Do scope, and the request stream is
             // disposed when the lambda ends, before the response is written.
-            result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+            var result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                         await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                         {
                             await using Stream fs = Image.OpenReadStream();
@@ -161,13 +160,11 @@ public class BannerItemController : Controller
         //Image
         if (Image != null)
         {
-            var result = new Core.Abstractions.Services.Storages.Result();
-
             var convertType =
                 (Constants.Program.IMAGE_WEBP_TYPE
                          , Constants.Program.IMAGE_WEBP_ENCODING);
 
-            result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+            var result = await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                         await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                         {
                             await using Stream fs = Image.OpenReadStream();
@@ -181,12 +178,11 @@ public class BannerItemController : Controller
         // kept.
         if (IsImageRemove && item.Image != null)
         {
-            var task = Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
+            await Core.Implements.Tasks.TaskProvider.Instance.CreateTask(async () =>
                 await Core.Implements.Services.Storages.StorageServicesProvider.Instance.CreateService().Do(async service =>
                 {
                     await service.FileDelete(Path.Combine("wwwroot", item.Image.TrimStart('/')));
                 }));
-            await task;
         }
         context.Entry(item).CurrentValues.SetValues(request);
         await context.SaveChangesAsync();
