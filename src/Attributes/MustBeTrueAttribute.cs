@@ -9,7 +9,7 @@ public class MustBeTrueAttribute : ValidationAttribute
 {
     protected override ValidationResult? IsValid(object? value, ValidationContext validationContext)
     {
-        if (value is bool && (bool)value)
+        if (value is true)
         {
             return ValidationResult.Success;
         }

@@ -24,16 +24,14 @@ namespace belmerel.Repository
         public Dictionary<string, string> GetAll()
         {
             using var context = ContextFactory.Create;
-            var dbConfigs = context.Config
+            return context.Config
                                .Where(c => !c.Key.Contains("status"))
                                .Select(c => new
                                {
                                    c.Key,
-                                   Value = c.Value as string
+                                   c.Value
                                })
                                .ToDictionary(c => c.Key, c => c.Value ?? string.Empty);
-
-            return dbConfigs;
         }
         
         public void Add(Config config)
