@@ -35,23 +35,23 @@ namespace belmerel.Services
                 ?? throw new BaseException(nameof(Services), nameof(SendTemplatedEmailAsync), "Email Template does not exist.", 500);
             var htmlContent = template.Content;
 
-            //4. placeholder가 존재하면 해당 placeholder의 각 key별로 치환.
+            //2. placeholder가 존재하면 해당 placeholder의 각 key별로 치환.
             foreach (var key in placeholder.Keys)
             {
                 htmlContent = htmlContent.Replace(key, placeholder[key]);
             }
-            //2. 치환된 Message로 Email 전송
+            //3. 치환된 Message로 Email 전송
             await SendEmailAsync(new SendData(toAddress, template.Subject, htmlContent, member));
         }
         public async Task SendEmailAsync(SendData sendData)
         {
             var emailMessage = new MimeMessage();
 
-            var value = new SetupService().GetConfig("smtp:auth:user")
+            var senderAddress = new SetupService().GetConfig("smtp:auth:user")
                         ?? throw new BaseException(nameof(Services), nameof(SendEmailAsync), "The authentication user for SMTP does not exist.", 500);
 
             var senderName = new SetupService().GetConfig("mail:sender:name");
-            emailMessage.From.Add(new MailboxAddress(senderName, value));
+            emailMessage.From.Add(new MailboxAddress(senderName, senderAddress));
 
             if (sendData.Subject == null)
             {
@@ -160,8 +160,7 @@ namespace belmerel.Services
         
         public async Task SendRegistrationEmailAsync(Member member)
         {
-            var reg = member.RegistrationMethod;
-            if (reg == RegistrationMethod.EmailVerification)
+            if (member.RegistrationMethod == RegistrationMethod.EmailVerification)
             {
                 await SendRegisterEmailAsync(member);
             }
@@ -198,13 +197,12 @@ namespace belmerel.Services
         public async Task SendEmailVerifyAsync(string email, Member member, AdditionalData? additional = null)
         {
             string emailLink = HyperLinkFactory.Create(HyperLinkType.Verification, Email: email, AdditionalData: additional);
-            string name = member.Name;
             string expire = int.Parse(new SetupService().GetConfig("jwt:idpwdExpiration")
                                       ?? throw new BaseException(nameof(Services), nameof(SendEmailVerifyAsync),
                                           "Identification & Password Expire time doesn't exist.", 500)).ToString() + "m";
 
             await this.SendTemplatedEmailAsync(email, TemplateKey.Verification, new Placeholders().Add("[link]", emailLink)
-                                                                                                  .Add("[nickname]", name).
+                                                                                                  .Add("[nickname]", member.Name).
                                                                                                   Add("[expire]", expire), member);
         }
 
