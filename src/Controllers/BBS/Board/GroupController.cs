@@ -15,7 +15,7 @@ public class GroupController : Controller {
     [HttpGet("Group")]
     public IActionResult Index() {
         var boards = Program.database.Board
-            .OrderBy(group => group.Order)
+            .OrderBy(board => board.Order)
             .ToList();
 
         var groups = Program.database.BoardGroup
