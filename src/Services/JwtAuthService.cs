@@ -152,7 +152,7 @@ namespace belmerel.Services
                                                         ?? throw new Exception("JWT Refresh Token Expiration Time doesn't exist.")));
         }
         
-        public string SetAccessTokenAndCookieAsync(Member member)
+        public string SetAccessTokenAndCookie(Member member)
         {
             string accessToken = GenerateAccessToken(member);
             

@@ -31,6 +31,6 @@ public class TokenService(IJwtAuthService jwtAuthService) : ITokenService
         var member = await jwtAuthService.GetMemberFromRefreshToken(refreshToken);
         if (member is null) return ResultDto.Fail("회원을 찾을 수 없습니다.", Unauthorized);
 
-        return ResultDto.Success(new { accessToken = jwtAuthService.SetAccessTokenAndCookieAsync(member) });
+        return ResultDto.Success(new { accessToken = jwtAuthService.SetAccessTokenAndCookie(member) });
     }
 }

@@ -116,7 +116,7 @@ public class UserService(UserManager<IUser> userManager, IMailService mailServic
             response = ResultDto.Fail("이메일 인증이 필요합니다.");
         else
         {
-            string accessToken = jwtAuthService.SetAccessTokenAndCookieAsync(member);
+            string accessToken = jwtAuthService.SetAccessTokenAndCookie(member);
             string refreshToken = await jwtAuthService.SetRefreshTokenAndCookieAsync(member);
             user.LastLoginDate = DateTime.Now;
             user.LoginCount++;

@@ -69,7 +69,7 @@ namespace belmerel.Services
         Task<Member?> GetMemberFromRefreshToken(string refreshToken);
         DateTime GetAccessTokenExpiration();
         DateTime GetRefreshTokenExpiration();
-        string SetAccessTokenAndCookieAsync(Member member);
+        string SetAccessTokenAndCookie(Member member);
         Task<string> SetRefreshTokenAndCookieAsync(Member member);
     }
 }
