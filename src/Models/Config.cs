@@ -202,7 +202,7 @@ namespace belmerel.Models
 		/// </summary>
 		[Display(Name = "사업장 주소")]
 		[BindProperty(Name = "company_zip_code")]
-		public string? CompanyZipCode { get; set; }
+		public string? CompanyAddress { get; set; }
 
         [Display(Name = "호스팅 서비스")]
         [BindProperty(Name = "company_hosting")]

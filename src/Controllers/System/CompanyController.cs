@@ -36,7 +36,7 @@ namespace belmerel.Controllers.System {
             if ( rows.TryGetValue( "Intro", out _value ) )
                 form.Intro = _value;
             if ( rows.TryGetValue( "Address", out _value ) )
-                form.CompanyZipCode = _value;
+                form.CompanyAddress = _value;
             if ( rows.TryGetValue( "Description", out _value ) )
                 form.Description = _value;
             return View( "Company", form );
@@ -56,10 +56,10 @@ namespace belmerel.Controllers.System {
                 exec.Prepare();
                 exec.ExecuteNonQuery();
             }
-            if ( request.CompanyZipCode != null ) {
+            if ( request.CompanyAddress != null ) {
                 using var exec = conn.CreateCommand();
                 exec.CommandText = "UPDATE company SET Address = $Address";
-                exec.Parameters.Add( database.NewParam( "Address", request.CompanyZipCode ) );
+                exec.Parameters.Add( database.NewParam( "Address", request.CompanyAddress ) );
                 exec.Prepare();
                 exec.ExecuteNonQuery();
             }
